@@ -1,0 +1,34 @@
+using UnityEngine;
+
+public class OptionsMenuButton : MonoBehaviour
+{
+    public GameObject optionsMenuPrefab;
+    GameObject optionsMenuObject;
+    OptionsMenu optionsMenu;
+
+    void Start()
+    {
+        if (optionsMenu == null)
+        {
+            optionsMenuObject = Instantiate(optionsMenuPrefab);
+            optionsMenuObject.transform.SetParent(GameCanvas.instance.transform, false);
+        }
+        optionsMenu = optionsMenuObject.GetComponent<OptionsMenu>();
+        optionsMenuObject.SetActive(false);
+    }
+
+    public void OpenMenu()
+    {
+        optionsMenuObject.SetActive(true);
+        optionsMenuObject.transform.SetAsLastSibling();
+        optionsMenuObject.GetComponent<PanelHideShow>().Show();
+    }
+
+    public void Update()
+    {
+        if (Input.GetKeyDown(KeyCode.Escape) && !optionsMenuObject.activeInHierarchy)
+        {
+            OpenMenu();
+        }
+    }
+}

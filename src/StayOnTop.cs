@@ -1,0 +1,13 @@
+using UnityEngine;
+
+public class StayOnTop : MonoBehaviour {
+
+	void Start() {
+
+	}
+
+	void Update() {
+
+	}
+
+}
