@@ -78,7 +78,7 @@ public class Banner : MonoBehaviour
 		if (timeLeft <= 0)
 		{
 			timeText.gameObject.SetActive(false);
-			if (purchaseData.offerType == SpecialPurchaseData.offerTypes.ONETIME) expiredBlock.SetActive(true);
+			if (purchaseData.offerType == SpecialPurchaseData.offerTypes.ONE_TIME_OFFER) expiredBlock.SetActive(true);
 		}
 		else
 		{

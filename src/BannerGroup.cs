@@ -34,7 +34,7 @@ public class BannerGroup : MonoBehaviour
 		Refresh(0.5f);
 	}
 
-	public void Refresh(float delay)
+	public void Refresh(float delay = 0f)
 	{
 		// Stops the cycle and refresh loops so a second Refresh cannot leave duplicate loops
 		// running.

@@ -197,7 +197,7 @@ public class Card : MonoBehaviour, IPointerClickHandler
     /// Attack is floored at 0. The bubble still shows the requested amount, so -5 on an attack of 2
     /// displays -5.
     /// </summary>
-    public void ModAttack(int amount, float effectDelay)
+    public void ModAttack(int amount, float effectDelay = 0f)
     {
         cardData.attack += amount;
 
@@ -216,7 +216,7 @@ public class Card : MonoBehaviour, IPointerClickHandler
     /// Shifts defense and maxDefense together, so the gap to the cap stays the same. Neither value
     /// is clamped.
     /// </summary>
-    public void ModDefense(int amount, float effectDelay)
+    public void ModDefense(int amount, float effectDelay = 0f)
     {
         cardData.defense += amount;
         cardData.maxDefense += amount;
@@ -694,7 +694,7 @@ public class Card : MonoBehaviour, IPointerClickHandler
         Timing.RunCoroutine(RefreshDelay(delay));
     }
 
-    public void RefreshAllIn(float delay)
+    public void RefreshAllIn(float delay = 0f)
     {
         Timing.RunCoroutine(RefreshAllDelay(delay));
     }

@@ -171,8 +171,8 @@ public class CardSpots : MonoBehaviour {
 	}
 
 	//gets all the spots of the requested type
-	public List<CardSpot> GetSpots(int playerID, CardSpot.types locationType){
-		return typeSpots[playerID,(int)locationType];
+	public List<CardSpot> GetSpots(int p, CardSpot.types t){
+		return typeSpots[p,(int)t];
 	}
 
 

@@ -77,7 +77,7 @@ public class Collection : MonoBehaviour
         }
     }
 
-    public void Add(string cardName, int quantity, bool flagAsNew)
+    public void Add(string cardName, int quantity = 1, bool flagAsNew = true)
     {
         if (cards.ContainsKey(cardName))
         {

@@ -141,7 +141,7 @@ public class CollectionViewer : MonoBehaviour
         Refresh();
     }
 
-    public void DelayedRefreshAll(float delay)
+    public void DelayedRefreshAll(float delay = 0f)
     {
         StartCoroutine(RefreshAll(delay));
     }
@@ -358,7 +358,7 @@ public class CollectionViewer : MonoBehaviour
         }
         else
         {
-            cloneCard = Factory.MakeCard(cardName, ghost: false);
+            cloneCard = Factory.MakeCard(cardName, shiny: false);
             cloneCard.cardConfigurator.displayMode = CardConfigurator.displayModes.DECK;
             cloneCard.cardConfigurator.ConfigureAll(cloneCard.cardData);
 
@@ -485,7 +485,7 @@ public class CollectionViewer : MonoBehaviour
 
                         Vector3 destination = DeckViewer.instance.AddCard(cardName);
 
-                        Card animCard = Factory.MakeCard(card.cardData, ghost: false);
+                        Card animCard = Factory.MakeCard(card.cardData, shiny: false);
                         animCard.cardConfigurator.displayMode = CardConfigurator.displayModes.DECK;
                         animCard.ConfigureAll();
 
@@ -555,7 +555,7 @@ public class CollectionViewer : MonoBehaviour
                         CardSpot destinationSpot = CardCombiner.instance.AddCard(cardName);
                         Vector3 destination = destinationSpot.transform.position;
 
-                        Card animCard = Factory.MakeCard(card.cardData, ghost: false);
+                        Card animCard = Factory.MakeCard(card.cardData, shiny: false);
                         animCard.cardConfigurator.displayMode = CardConfigurator.displayModes.DECK;
                         animCard.ConfigureAll();
 

@@ -22,7 +22,7 @@ public class CreditChargePopup : MonoBehaviour
 		instance = this;
 	}
 
-	public void Show(PurchaseData purchaseData, SpecialPurchaseData specialData)
+	public void Show(PurchaseData purchaseData, SpecialPurchaseData specialData = null)
 	{
 		GameCanvas.instance.ShowModalBlock();
 		ModalBlock.instance.transform.SetAsLastSibling();

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Kongregate;
 using Lean.Touch;
 using UnityEngine;
 using UnityEngine.SceneManagement;

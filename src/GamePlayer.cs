@@ -1787,7 +1787,7 @@ public class GamePlayer : MonoBehaviour {
     /// Puts a new card straight into the active player's first free play spot and returns null if
     /// none is free. It sends the same entry notifications as a card entering from staging.
     /// </summary>
-    public Card SummonCard(CardData summonCardData, bool applyMoraleBuff) {
+    public Card SummonCard(CardData summonCardData, bool applyMoraleBuff = true) {
 
 		
         Card card = null;

@@ -16,7 +16,8 @@ public class InventoryItem : MonoBehaviour
 		XP,
 		CLEARTIMER,
 		REFRESHSTORE,
-		EQUIPMENT
+		EQUIPMENT,
+		NONE
 	};
 
 	public string itemName;

@@ -94,7 +94,7 @@ public class MetricsManager : MonoBehaviour {
 	/// four stat types also report a leaderboard, and those report the player's running total, not
 	/// the value passed in.
 	/// </summary>
-	public static void Write(StatType stat, int value)
+	public static void Write(StatType stat, int value = 1)
 	{
 		string statName = statNames[(int)stat];
 

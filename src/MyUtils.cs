@@ -351,7 +351,7 @@ public class MyUtils : MonoBehaviour
     /// Standard Elo update that returns only the player's new rating. For example, at 1500 vs 1500
     /// with k=32, a win gives ea=0.5 and the result is 1516.
     /// </summary>
-    public static int EloCalc(bool playerWinner, int playerElo, int opponentElo, int kFactor, bool isArena)
+    public static int EloCalc(bool playerWinner, int playerElo, int opponentElo, int kFactor, bool isArena = true)
     {
         float qa = Mathf.Pow(10, (playerElo / 400f));
         float qb = Mathf.Pow(10, (opponentElo / 400f));

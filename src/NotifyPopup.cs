@@ -207,7 +207,7 @@ public class NotifyPopup : MonoBehaviour
     /// yesFunction and noFunction are handed to the dialog with objToMessage, which is the object
     /// they are meant for.
     /// </summary>
-    public void ShowConfirmation(string header, string text, GameObject objToMessage, string yesFunction, string noFunction)
+    public void ShowConfirmation(string header, string text, GameObject objToMessage, string yesFunction, string noFunction = "")
     {
         if (confirmationDialog == null) {
             confirmationDialog = Instantiate<ConfirmationDialog>(confirmationDialogPrefab);

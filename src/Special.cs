@@ -267,7 +267,7 @@ public class Special : MonoBehaviour {
 		}		
 	}
 
-	public void PlayTargetEffects(CardSpot sourceSpot, CardSpot targetSpot, float initialDelay){
+	public void PlayTargetEffects(CardSpot sourceSpot, CardSpot targetSpot, float initialDelay = 0f){
 		if(!playEffects){
 			return;
 		}

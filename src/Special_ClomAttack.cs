@@ -52,7 +52,7 @@ public class Special_ClomAttack : MonoBehaviour
             int healAmount = damageAmount;
             if (healAmount > 0)
             {
-                mySpecial.myPlayer.Heal(healAmount, .6f, false, overheal: true);
+                mySpecial.myPlayer.Heal(healAmount, .6f, false, overHeal: true);
             }
         }
     }

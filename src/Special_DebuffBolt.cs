@@ -172,7 +172,7 @@ public class Special_DebuffBolt : MonoBehaviour
                         }
                         else
                         {
-                            mySpecial.myPlayer.Heal(healAmount, (n * .3f) + 0.6f, false, overheal: overheal);
+                            mySpecial.myPlayer.Heal(healAmount, (n * .3f) + 0.6f, false, overHeal: overheal);
                         }
                     }
 

@@ -90,7 +90,7 @@ public class SpeedControl : MonoBehaviour {
 		Resume(true);
 	}
 
-	public void Pause(bool manual) {
+	public void Pause(bool manual = false) {
 		if (GamePlayer.instance.battleEnded) {
 			return;
 		}

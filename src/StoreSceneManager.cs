@@ -497,7 +497,7 @@ public class StoreSceneManager : MonoBehaviour {
 	{
 		productType = ProductTypes.SPECIAL;
 		specialPurchaseData = pData;
-		if(pData.costType == PurchaseData.costTypes.CASH)
+		if(pData.costType == SpecialPurchaseData.costTypes.CASH)
 		{
 			switch(Application.platform)
 			{

@@ -18,7 +18,8 @@ public class TourneyManager : MonoBehaviour
     public enum tourneyModes
     {
         GEM,
-        EQUIPMENT
+        EQUIPMENT,
+        BALANCE
     }
 
     public tourneyModes tourneyMode = tourneyModes.EQUIPMENT;
@@ -659,7 +660,7 @@ public class TourneyManager : MonoBehaviour
         }
     }
 
-    public void JoinTourney(bool draft)
+    public void JoinTourney(bool draft = false)
     {             
         // A fresh entry starts with an empty challenged list and a zero miss count.
         ClearWasChallenged(); 

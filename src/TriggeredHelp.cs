@@ -10,6 +10,8 @@ using TMPro;
 /// </summary>
 public class TriggeredHelp : MonoBehaviour
 {
+	public enum helps { FIRST_HIT }
+
 	public static TriggeredHelp	instance;
 	
 	public GameObject	helpPanel;

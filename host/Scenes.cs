@@ -1,0 +1,79 @@
+// The host's scene table, its part of Unity and no more: the ten scenes in build order, each with the short list of
+// its roots. An entry "Name" is an object carrying the component class Name; "Parent/Name" puts it under Parent;
+// "Name=A+B" gives the object Name the components A and B; "#Path" is a prefab from Resources/ (also "Parent/#Path").
+// What the missing scene files held comes from those prefabs and the serializer's defaults.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+namespace Host
+{
+    public static class Scenes
+    {
+        const string Common = "#PersistManager;Main Camera=Camera;Canvas=GameCanvas+NotifyPopup+KeyButton;";
+
+        public static readonly Dictionary<string, string> Table = new Dictionary<string, string>
+        {
+            ["splash"] = Common + "Canvas/SplashSceneManager;Canvas/LoginManager;Canvas/RegistrationDialog;Canvas/LostPasswordDialog;"
+                + "Canvas/BundleLoadingUI;Canvas/PersistLoadingPanel;Canvas/AliasDialog;Canvas/CreateGeneral;WebAutoLogin",
+            ["home"] = Common + "Canvas/LoadingPanel;Canvas/HomeSceneManager;Canvas/DailyBonusManager;Canvas/DailyBonusDialog;Canvas/KongInventoryCheck;"
+                + "Canvas/ButtonEvents;Canvas/TopRightMenu;Canvas/BottomMenu;Canvas/EnergyBar;Canvas/VersionGroup;Canvas/BugButton",
+            ["mission"] = Common + "Canvas/LoadingPanel;Canvas/MissionSceneManager=MissionSceneManager+LoadingPanelMonitor;CameraController;Airship;"
+                + "Canvas/MissionDetail;Canvas/ChooseDifficultyPopup;Canvas/TalkMaker;ColiseumManager;Canvas/ColiseumDialog;Canvas/HeroUnlockedDialog;"
+                + "Canvas/ChallengeComplete;Canvas/TriggeredHelp;MissionWeather;WeatherMaker;CloudManager;UICamera;Canvas/EnergyRefreshDialog;Canvas/TopRightMenu;Canvas/EnergyBar",
+            ["battle"] = Common + "Canvas/LoadingPanel;Canvas/GamePlayer;Canvas/CardSpots;Canvas/SpeedControl;Canvas/HelpManager;Canvas/TriggeredHelp;ParticleManager;"
+                + "EffectPooler;Canvas/CardDetailDialog;Canvas/RewardWindow;Canvas/DefeatDialog;Canvas/ReplayVictoryDialog;Canvas/CoinFlipDialog;"
+                + "Canvas/OpenChestPopup;Canvas/BattleRankPopup",
+            ["deck"] = Common + "Canvas/LoadingPanel;Canvas/DeckViewer=DeckViewer+LoadingPanelMonitor;Canvas/CollectionViewer=CollectionViewer+LoadingPanelMonitor;"
+                + "Canvas/CardCombiner;Canvas/CombinerConfirm;Canvas/HeroView;Canvas/SetDefenseDialog;Canvas/EquipmentDialog;Canvas/FilterGroup;Canvas/TopRightMenu;Canvas/BottomMenu",
+            ["shop"] = Common + "Canvas/LoadingPanel;Canvas/StoreSceneManager;Canvas/CardStoreManager;Canvas/BannerGroup;Canvas/CreditChargePopup;"
+                + "Canvas/SpecialPurchaseDialog;Canvas/SpecialPurchaseComplete;Canvas/ProductGroup;Canvas/GemsReceived;Canvas/KongInventoryCheck;Canvas/TopRightMenu;Canvas/BottomMenu",
+            ["treasures"] = Common + "Canvas/LoadingPanel;Canvas/TreasureSceneManager;Canvas/TreasurePanel;Canvas/ChestsPanel;Canvas/EquipmentDialog;Canvas/TabGroup;"
+                + "Canvas/OpenChestPopup;Canvas/TopRightMenu;Canvas/BottomMenu",
+            ["heroes"] = Common + "Canvas/LoadingPanel;Canvas/HeroSceneManager=HeroSceneManager+LoadingPanelMonitor;Canvas/TopRightMenu;Canvas/BottomMenu",
+            ["arena"] = Common + "Canvas/LoadingPanel;Canvas/ArenaSceneManager=ArenaSceneManager+LoadingPanelMonitor;Canvas/TourneyManager;Canvas/TourneyOpponentsPanel;"
+                + "Canvas/TourneyEntryDialog;Canvas/DraftPickerDialog;Canvas/ChallengeChecker;Canvas/PlayerDetails;Canvas/LeaderboardDialog;Canvas/TopBattlesDialog;"
+                + "Canvas/TabGroup;Canvas/SeasonGroup;Canvas/ChatOptions;Canvas/ChatPanel;Canvas/DirectChallengeManager;Canvas/TopRightMenu;Canvas/BottomMenu",
+            ["crew"] = Common + "Canvas/LoadingPanel;Canvas/CrewSceneManager=CrewSceneManager+LoadingPanelMonitor;Canvas/CrewPanel;Canvas/CrewRewardsChecker;"
+                + "Canvas/CrewBattles;Canvas/CrewRewardsPanel;Canvas/ShowCrewPanel;Canvas/NewCrewDialog;Canvas/CrewOptions;Canvas/InvitePlayersDialog;"
+                + "Canvas/ChooseCrewOpponent;Canvas/ViewPlayerDialog;Canvas/PromoteDialog;Canvas/ViewCrewDialog;Canvas/MessagesPanel;Canvas/LeaderboardDialog;"
+                + "Canvas/TabGroup;Canvas/SeasonGroup;Canvas/TopRightMenu;Canvas/BottomMenu",
+        };
+
+        public static readonly string[] Order = { "splash", "home", "mission", "battle", "deck", "shop", "treasures", "heroes", "arena", "crew" };
+
+        public static void Install()
+        {
+            Engine.SceneNames = Order.ToList();
+            Engine.SceneBuilder = Build;
+        }
+
+        static void Build(string scene)
+        {
+            var made = new Dictionary<string, GameObject>();
+            foreach (string entry in Table[scene].Split(';'))
+            {
+                int slash = entry.LastIndexOf('/', entry.Contains('#') ? entry.IndexOf('#') : entry.Length - 1);
+                string parent = slash < 0 ? null : entry.Substring(0, slash);
+                string spec = entry.Substring(slash + 1);
+                GameObject go;
+                if (spec.StartsWith("#"))
+                {
+                    go = (GameObject)UnityEngine.Object.Instantiate(Resources.Load(spec.Substring(1)));
+                    go.name = go.name.Replace("(Clone)", "");
+                }
+                else
+                {
+                    string[] parts = spec.Split('=');
+                    go = new GameObject(parts[0], false, parent != null || parts[0] == "Canvas");
+                    foreach (string type in (parts.Length > 1 ? parts[1] : parts[0]).Split('+'))
+                        go.AddComponent(Type.GetType(type + ", Game") ?? Type.GetType("UnityEngine." + type + ", Stubs", true));
+                    if (go.GetComponent<Camera>() != null) go.tag = "MainCamera";
+                }
+                if (parent != null) go.transform.SetParent(made[parent].transform, false);
+                made[go.name] = go;
+            }
+        }
+    }
+}

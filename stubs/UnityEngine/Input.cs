@@ -1,0 +1,53 @@
+// Stand-in for Unity's input (the Unity engine is not here): no keyboard, mouse or touch input arrives, so keys and
+// buttons read as up, the mouse sits at zero and there are no touches. A test may place the mouse or touches.
+using System;
+
+namespace UnityEngine
+{
+    public static class Input
+    {
+        static Input() { Engine.ResetHooks += () => { mousePosition = Vector3.zero; touches = new Touch[0]; }; }
+
+        internal static Touch[] touches = new Touch[0];
+
+        public static Vector3 mousePosition { get; internal set; }
+        public static bool simulateMouseWithTouches { get; set; } = true;
+        public static int touchCount { get { return touches.Length; } }
+
+        public static Touch GetTouch(int index) { return touches[index]; }
+        public static bool GetKey(KeyCode key) { return false; }
+        public static bool GetKeyDown(KeyCode key) { return false; }
+        public static bool GetKeyUp(KeyCode key) { return false; }
+        public static bool GetMouseButton(int button) { return false; }
+        public static bool GetMouseButtonDown(int button) { return false; }
+        public static bool GetMouseButtonUp(int button) { return false; }
+        public static bool GetButtonDown(string buttonName) { return false; }
+        public static float GetAxis(string axisName) { return 0f; }
+    }
+
+    // The keys the game names, with Unity's key numbers.
+    public enum KeyCode
+    {
+        Tab = 9, Return = 13, Escape = 27,
+        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+        Keypad0 = 256, Keypad1, Keypad2, Keypad3, Keypad4, Keypad5, Keypad6, Keypad7, Keypad8, Keypad9,
+        RightShift = 303, LeftShift = 304
+    }
+
+    public struct Touch
+    {
+        public Vector2 position { get; set; }
+        public Vector2 deltaPosition { get; set; }
+        public TouchPhase phase { get; set; }
+    }
+
+    // Moved keeps Unity's number, so a blank touch has not moved.
+    public enum TouchPhase { Moved = 1 }
+
+    public class Event
+    {
+        public static Event current { get; internal set; } = new Event();
+
+        public bool shift { get; set; }
+    }
+}
