@@ -1,4 +1,5 @@
 // The start: dotnet run --project host -- [scene] [--platform P] [--prefs FILE] [--data FILE]
+//   [--kongregate USERID:NAME:TOKEN] [--googleplay ID:NAME]  (a signed-in platform user; none by default)
 // Then one typed command a line (see Session.Execute); the session ends at "quit" or the end of the input.
 using System;
 using UnityEngine;
@@ -18,6 +19,18 @@ namespace Host
                     case "--platform": platform = (RuntimePlatform)Enum.Parse(typeof(RuntimePlatform), args[++i], true); break;
                     case "--prefs": prefs = args[++i]; break;
                     case "--data": data = args[++i]; break;
+                    case "--kongregate":
+                        string[] kong = args[++i].Split(':');
+                        Kongregate.isConnected = true;
+                        Kongregate.userId = kong[0];
+                        Kongregate.username = kong.Length > 1 ? kong[1] : "";
+                        Kongregate.authToken = kong.Length > 2 ? kong[2] : "";
+                        break;
+                    case "--googleplay":
+                        string[] gp = args[++i].Split(':');
+                        GooglePlayGames.PlayGamesPlatform.userId = gp[0];
+                        GooglePlayGames.PlayGamesPlatform.userName = gp.Length > 1 ? gp[1] : gp[0];
+                        break;
                     default: scene = args[i]; break;
                 }
             }

@@ -21,7 +21,7 @@ namespace Host
             Engine.Reset();
             Application.platform = platform;
             PlayerPrefs.FilePath = prefsFile;
-            Server = new GameServer.Server();
+            Server = new GameServer.Server(dataFile);
             Scenes.Install();
             PointAtServer();
             UnityEngine.SceneManagement.SceneManager.LoadScene(scene);
@@ -34,6 +34,8 @@ namespace Host
             var persistent = Resources.Load("Persistent") as GameObject;
             BundleLoader loader = persistent == null ? null : persistent.GetComponentInChildren<BundleLoader>(true);
             if (loader != null) loader.liveURL = Server.BundleUrl;
+            ServerManager client = persistent == null ? null : persistent.GetComponentInChildren<ServerManager>(true);
+            if (client != null) client.serverURL = Server.Url;
         }
 
         public void Dispose() { Server.Dispose(); }

@@ -12,6 +12,7 @@ using System.Collections.Generic;
 public class ServerManager : MonoBehaviour
 {
     public static ServerManager instance;
+    public string serverURL;            // the game server's base address; a setting (the host points it at its server)
 
     public string session;
     public string player_name;

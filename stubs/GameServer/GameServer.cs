@@ -20,7 +20,8 @@ namespace GameServer
         // Bundle downloads answer 503 while this is set, as a server that is down would.
         public bool BundlesDown { get; set; }
 
-        public Server()
+        // dataFile: where the state lives between starts (null: memory only).
+        public Server(string dataFile = null)
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
