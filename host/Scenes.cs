@@ -1,6 +1,6 @@
 // The host's scene table, its part of Unity and no more: the ten scenes in build order, each with the short list of
 // its roots. An entry "Name" is an object carrying the component class Name; "Parent/Name" puts it under Parent;
-// "Name=A+B" gives the object Name the components A and B; "#Path" is a prefab from Resources/ (also "Parent/#Path").
+// "Name=A+B" gives the object Name the components A and B; "#Path" is the stand-in for a part of the scene file, read from Resources/ into the scene (also "Parent/#Path").
 // What the missing scene files held comes from those prefabs and the serializer's defaults.
 using System;
 using System.Collections.Generic;
@@ -11,12 +11,11 @@ namespace Host
 {
     public static class Scenes
     {
-        const string Common = "#PersistManager;Main Camera=Camera;Canvas=GameCanvas+NotifyPopup+KeyButton;";
+        const string Common = "#PersistManager;Main Camera=Camera;#Canvas;";
 
         public static readonly Dictionary<string, string> Table = new Dictionary<string, string>
         {
-            ["splash"] = Common + "Canvas/SplashSceneManager;Canvas/LoginManager;Canvas/RegistrationDialog;Canvas/LostPasswordDialog;"
-                + "Canvas/BundleLoadingUI;Canvas/PersistLoadingPanel;Canvas/AliasDialog;Canvas/CreateGeneral;WebAutoLogin",
+            ["splash"] = Common + "Canvas/#Scenes/Splash",
             ["home"] = Common + "Canvas/LoadingPanel;Canvas/HomeSceneManager;Canvas/DailyBonusManager;Canvas/DailyBonusDialog;Canvas/KongInventoryCheck;"
                 + "Canvas/ButtonEvents;Canvas/TopRightMenu;Canvas/BottomMenu;Canvas/EnergyBar;Canvas/VersionGroup;Canvas/BugButton",
             ["mission"] = Common + "Canvas/LoadingPanel;Canvas/MissionSceneManager=MissionSceneManager+LoadingPanelMonitor;CameraController;Airship;"
@@ -60,8 +59,7 @@ namespace Host
                 GameObject go;
                 if (spec.StartsWith("#"))
                 {
-                    go = (GameObject)UnityEngine.Object.Instantiate(Resources.Load(spec.Substring(1)));
-                    go.name = go.name.Replace("(Clone)", "");
+                    go = Resources.LoadIntoScene(spec.Substring(1));
                 }
                 else
                 {

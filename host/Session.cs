@@ -77,7 +77,6 @@ namespace Host
             {
                 object live = Engine.AllObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<Component>()).FirstOrDefault(type.IsInstanceOfType)
                     ?? Engine.AllObjects().SelectMany(g => g.GetComponents<Component>()).FirstOrDefault(type.IsInstanceOfType);
-                if (live == null) throw new Exception("no live " + name);
                 return live;
             }
             if (type != null) return null;
@@ -90,7 +89,7 @@ namespace Host
         static Type FindType(string name)
         {
             return AppDomain.CurrentDomain.GetAssemblies().Where(a => a.GetName().Name == "Game" || a.GetName().Name == "Stubs")
-                .Select(a => a.GetType(name)).FirstOrDefault(t => t != null);
+                .Select(a => a.GetType(name) ?? a.GetType("UnityEngine." + name)).FirstOrDefault(t => t != null);
         }
 
         static string Path(GameObject go)
@@ -121,7 +120,7 @@ namespace Host
                 Type t = current?.GetType() ?? type;
                 BindingFlags flags = BindingFlags.Public | BindingFlags.NonPublic | (current == null ? BindingFlags.Static : BindingFlags.Instance | BindingFlags.Static);
                 member = (MemberInfo)t.GetField(part, flags) ?? t.GetProperty(part, flags);
-                if (member == null) throw new Exception(t.Name + " has no member " + part);
+                if (member == null) throw new Exception(current == null ? "no live " + t.Name + " with a static " + part : t.Name + " has no member " + part);
                 current = member is FieldInfo f ? f.GetValue(current) : ((PropertyInfo)member).GetValue(current);
                 type = member is FieldInfo ff ? ff.FieldType : ((PropertyInfo)member).PropertyType;
             }
@@ -164,6 +163,7 @@ namespace Host
                 .Where(m => m.Name == methodName && m.GetParameters().Length >= args.Length && m.GetParameters().Skip(args.Length).All(p => p.HasDefaultValue))
                 .OrderBy(m => m.GetParameters().Length).FirstOrDefault();
             if (method == null) throw new Exception(type.Name + " has no public method " + methodName + " taking " + args.Length + " arguments");
+            if (!method.IsStatic && target == null) throw new Exception("no live " + type.Name);
             ParameterInfo[] ps = method.GetParameters();
             object[] values = ps.Select((p, i) => i < args.Length ? Convert(args[i], p.ParameterType) : p.DefaultValue).ToArray();
             object result = Engine_Invoke(method.IsStatic ? null : target, method, values);
@@ -226,7 +226,8 @@ namespace Host
             return value.ToString();
         }
 
-        // What a renderer would draw: the active objects under the canvas, with their texts and values.
+        // What a renderer would draw: the active objects under the canvas, with their texts and values (the blank
+        // objects the serializer's defaults made for unset references only where they hold a text).
         public static string Screen()
         {
             var sb = new StringBuilder();
@@ -236,6 +237,7 @@ namespace Host
 
         static void Draw(GameObject go, int depth, StringBuilder sb)
         {
+            if (go.placeholder && !go.GetComponentsInChildren<Component>().Any(c => c is TMPro.TMP_Text || c is UnityEngine.UI.Text || c is UnityEngine.UI.InputField)) return;
             var details = new List<string>();
             foreach (Component c in go.GetComponents<Component>())
             {

@@ -13,6 +13,7 @@ namespace UnityEngine
         [NonSerialized] internal bool activeFlag = true;
         [NonSerialized] internal bool inScene;
         [NonSerialized] internal bool dontDestroyOnLoad;
+        [NonSerialized] internal bool placeholder;      // made by the serializer's defaults for an unset reference
 
         public GameObject() : this("New Game Object") { }
 

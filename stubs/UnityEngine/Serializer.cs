@@ -127,6 +127,7 @@ namespace UnityEngine
             copy.activeFlag = source.activeFlag;
             copy.tag = source.tag;
             copy.layer = source.layer;
+            copy.placeholder = source.placeholder;
             map[source] = copy;
             foreach (Component c in source.components)
             {
@@ -214,7 +215,7 @@ namespace UnityEngine
         static GameObject Placeholder(string fieldName, GameObject owner, bool rect)
         {
             bool asset = fieldName.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
-            var go = new GameObject(fieldName, asset || !owner.inScene, rect || owner.transform is RectTransform);
+            var go = new GameObject(fieldName, asset || !owner.inScene, rect || owner.transform is RectTransform) { placeholder = true };
             if (!asset) go.transform.SetParent(owner.transform, false);
             return go;
         }
