@@ -372,6 +372,17 @@ namespace UnityEngine
                     }
         }
 
+        // The player leaving and coming back to the game: OnApplicationPause and OnApplicationFocus to every live behaviour.
+        public static void SetPaused(bool paused)
+        {
+            foreach (MonoBehaviour mb in behaviours.Where(b => b.enabledState).ToList())
+                foreach (string message in new[] { "OnApplicationPause", "OnApplicationFocus" })
+                {
+                    MethodInfo m = FindMessage(mb.GetType(), message, 1);
+                    if (m != null && m.GetParameters().Length == 1) Invoke(mb, m, new object[] { message == "OnApplicationPause" ? paused : !paused });
+                }
+        }
+
         public static void Step()
         {
             if (pendingScene != null) PerformSceneLoad();
