@@ -150,9 +150,9 @@ namespace UnityEngine
 
         // ---- defaults of the missing scene files ---------------------------------------------------------------
 
-        // What Unity's serializer and the missing scene file would give a scene root or prefab: no null strings,
-        // arrays or lists, an instance of each [Serializable] class, and each unset reference to a GameObject or a
-        // component filled with the loaded object of that type, else a new blank object carrying it.
+        // What Unity's serializer gives a prefab or scene object: no null strings, arrays or lists, an instance of each
+        // [Serializable] class; and what the missing scene file would give a scene object: each unset reference to a
+        // GameObject or a component filled with the loaded object of that type, else a new blank object carrying it.
         internal static void FillDefaults(GameObject go) { FillDefaults(go, 0); }
 
         static void FillDefaults(GameObject go, int depth)
@@ -187,13 +187,13 @@ namespace UnityEngine
                 FillFields(value, owner, depth + 1);
                 return value;
             }
+            // References are the scene file's wiring: a prefab's data file holds all of its own.
+            if (!owner.inScene) return null;
             if (t == typeof(GameObject)) return Placeholder(fieldName, owner, false);
             if (!typeof(Component).IsAssignableFrom(t)) return null;
             if (t.Assembly != stubs)
             {
-                IEnumerable<Component> pool = owner.inScene ? Engine.FindObjects<Component>(true)
-                    : Engine.Hierarchy(Root(owner)).SelectMany(g => g.components);
-                Component loaded = pool.FirstOrDefault(t.IsInstanceOfType);
+                Component loaded = Engine.FindObjects<Component>(true).FirstOrDefault(t.IsInstanceOfType);
                 if (loaded != null) return loaded;
             }
             if (t.IsAbstract) return null;
@@ -204,18 +204,11 @@ namespace UnityEngine
             return made;
         }
 
-        static GameObject Root(GameObject go)
-        {
-            Transform t = go.transform;
-            while (t.parentTransform != null) t = t.parentTransform;
-            return t.gameObject;
-        }
-
-        // A field named for a prefab gets an object outside the scene, as a prefab asset is; any other gets a child.
+        // A scene field named for a prefab gets an object outside the scene, as a prefab asset is; any other a child.
         static GameObject Placeholder(string fieldName, GameObject owner, bool rect)
         {
             bool asset = fieldName.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
-            var go = new GameObject(fieldName, asset || !owner.inScene, rect || owner.transform is RectTransform) { placeholder = true };
+            var go = new GameObject(fieldName, asset, rect || owner.transform is RectTransform) { placeholder = true };
             if (!asset) go.transform.SetParent(owner.transform, false);
             return go;
         }
