@@ -215,7 +215,7 @@ namespace UnityEngine
 
         public static void LogException(Exception e)
         {
-            var frames = (e.StackTrace ?? "").Split('\n').Select(l => l.Trim()).Where(l => l.Length > 0 && !l.Contains("System.")).Take(4);
+            var frames = (e.StackTrace ?? "").Split('\n').Select(l => l.Trim()).Where(l => l.Length > 0 && !l.Contains("System.") && !l.Contains("InvokeStub_")).Take(4);
             Debug.LogError(e.GetType().Name + ": " + e.Message + "\n  " + string.Join("\n  ", frames));
         }
 
