@@ -16,8 +16,7 @@ namespace Host
         public static readonly Dictionary<string, string> Table = new Dictionary<string, string>
         {
             ["splash"] = Common + "Canvas/#Scenes/Splash",
-            ["home"] = Common + "Canvas/LoadingPanel;Canvas/HomeSceneManager;Canvas/DailyBonusManager;Canvas/DailyBonusDialog;Canvas/KongInventoryCheck;"
-                + "Canvas/ButtonEvents;Canvas/TopRightMenu;Canvas/BottomMenu;Canvas/EnergyBar;Canvas/VersionGroup;Canvas/BugButton",
+            ["home"] = Common + "Canvas/#Scenes/LoadingPanel;Canvas/#Scenes/Home",
             ["mission"] = Common + "Canvas/LoadingPanel;Canvas/MissionSceneManager=MissionSceneManager+LoadingPanelMonitor;CameraController;Airship;"
                 + "Canvas/MissionDetail;Canvas/ChooseDifficultyPopup;Canvas/TalkMaker;ColiseumManager;Canvas/ColiseumDialog;Canvas/HeroUnlockedDialog;"
                 + "Canvas/ChallengeComplete;Canvas/TriggeredHelp;MissionWeather;WeatherMaker;CloudManager;UICamera;Canvas/EnergyRefreshDialog;Canvas/TopRightMenu;Canvas/EnergyBar",
