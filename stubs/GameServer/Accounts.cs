@@ -60,8 +60,8 @@ namespace GameServer
             var a = new Account { Name = name, Email = email, Salt = Token(16, Lower), Created = Now };
             a.PasswordHash = Hash(a.Salt, Str(r, "password"));
             state.Accounts[name.ToLowerInvariant()] = a;
-            // Nothing is e-mailed here, so the account is active at once and the game may sign in.
-            return new JsonObject { ["auto_login"] = 1 };
+            // Nothing is e-mailed here, so the account is active at once; the player signs in with it.
+            return new JsonObject { ["auto_login"] = 0 };
         }
 
         Account ByEmail(string email)
