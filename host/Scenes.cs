@@ -17,26 +17,14 @@ namespace Host
         {
             ["splash"] = Common + "Canvas/#Scenes/Splash",
             ["home"] = Common + "Canvas/#Scenes/LoadingPanel;Canvas/#Scenes/Home",
-            ["mission"] = Common + "Canvas/LoadingPanel;Canvas/MissionSceneManager=MissionSceneManager+LoadingPanelMonitor;CameraController;Airship;"
-                + "Canvas/MissionDetail;Canvas/ChooseDifficultyPopup;Canvas/TalkMaker;ColiseumManager;Canvas/ColiseumDialog;Canvas/HeroUnlockedDialog;"
-                + "Canvas/ChallengeComplete;Canvas/TriggeredHelp;MissionWeather;WeatherMaker;CloudManager;UICamera;Canvas/EnergyRefreshDialog;Canvas/TopRightMenu;Canvas/EnergyBar",
-            ["battle"] = Common + "Canvas/LoadingPanel;Canvas/GamePlayer;Canvas/CardSpots;Canvas/SpeedControl;Canvas/HelpManager;Canvas/TriggeredHelp;ParticleManager;"
-                + "EffectPooler;Canvas/CardDetailDialog;Canvas/RewardWindow;Canvas/DefeatDialog;Canvas/ReplayVictoryDialog;Canvas/CoinFlipDialog;"
-                + "Canvas/OpenChestPopup;Canvas/BattleRankPopup",
-            ["deck"] = Common + "Canvas/LoadingPanel;Canvas/DeckViewer=DeckViewer+LoadingPanelMonitor;Canvas/CollectionViewer=CollectionViewer+LoadingPanelMonitor;"
-                + "Canvas/CardCombiner;Canvas/CombinerConfirm;Canvas/HeroView;Canvas/SetDefenseDialog;Canvas/EquipmentDialog;Canvas/FilterGroup;Canvas/TopRightMenu;Canvas/BottomMenu",
-            ["shop"] = Common + "Canvas/LoadingPanel;Canvas/StoreSceneManager;Canvas/CardStoreManager;Canvas/BannerGroup;Canvas/CreditChargePopup;"
-                + "Canvas/SpecialPurchaseDialog;Canvas/SpecialPurchaseComplete;Canvas/ProductGroup;Canvas/GemsReceived;Canvas/KongInventoryCheck;Canvas/TopRightMenu;Canvas/BottomMenu",
-            ["treasures"] = Common + "Canvas/LoadingPanel;Canvas/TreasureSceneManager;Canvas/TreasurePanel;Canvas/ChestsPanel;Canvas/EquipmentDialog;Canvas/TabGroup;"
-                + "Canvas/OpenChestPopup;Canvas/TopRightMenu;Canvas/BottomMenu",
-            ["heroes"] = Common + "Canvas/LoadingPanel;Canvas/HeroSceneManager=HeroSceneManager+LoadingPanelMonitor;Canvas/TopRightMenu;Canvas/BottomMenu",
-            ["arena"] = Common + "Canvas/LoadingPanel;Canvas/ArenaSceneManager=ArenaSceneManager+LoadingPanelMonitor;Canvas/TourneyManager;Canvas/TourneyOpponentsPanel;"
-                + "Canvas/TourneyEntryDialog;Canvas/DraftPickerDialog;Canvas/ChallengeChecker;Canvas/PlayerDetails;Canvas/LeaderboardDialog;Canvas/TopBattlesDialog;"
-                + "Canvas/TabGroup;Canvas/SeasonGroup;Canvas/ChatOptions;Canvas/ChatPanel;Canvas/DirectChallengeManager;Canvas/TopRightMenu;Canvas/BottomMenu",
-            ["crew"] = Common + "Canvas/LoadingPanel;Canvas/CrewSceneManager=CrewSceneManager+LoadingPanelMonitor;Canvas/CrewPanel;Canvas/CrewRewardsChecker;"
-                + "Canvas/CrewBattles;Canvas/CrewRewardsPanel;Canvas/ShowCrewPanel;Canvas/NewCrewDialog;Canvas/CrewOptions;Canvas/InvitePlayersDialog;"
-                + "Canvas/ChooseCrewOpponent;Canvas/ViewPlayerDialog;Canvas/PromoteDialog;Canvas/ViewCrewDialog;Canvas/MessagesPanel;Canvas/LeaderboardDialog;"
-                + "Canvas/TabGroup;Canvas/SeasonGroup;Canvas/TopRightMenu;Canvas/BottomMenu",
+            ["mission"] = Common + "Canvas/#Scenes/LoadingPanel;#Scenes/MissionMap;Canvas/#Scenes/Mission",
+            ["battle"] = Common + "Canvas/#Scenes/LoadingPanel;Canvas/#Scenes/Battle",
+            ["deck"] = Common + "Canvas/#Scenes/LoadingPanel;Canvas/#Scenes/Deck",
+            ["shop"] = Common + "Canvas/#Scenes/LoadingPanel;Canvas/#Scenes/Shop",
+            ["treasures"] = Common + "Canvas/#Scenes/LoadingPanel;Canvas/#Scenes/Treasures",
+            ["heroes"] = Common + "Canvas/#Scenes/LoadingPanel;Canvas/#Scenes/Heroes",
+            ["arena"] = Common + "Canvas/#Scenes/Arena",
+            ["crew"] = Common + "Canvas/#Scenes/Crew",
         };
 
         public static readonly string[] Order = { "splash", "home", "mission", "battle", "deck", "shop", "treasures", "heroes", "arena", "crew" };

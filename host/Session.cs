@@ -241,8 +241,8 @@ namespace Host
             var details = new List<string>();
             foreach (Component c in go.GetComponents<Component>())
             {
-                if (c is TMPro.TMP_Text t && t.text.Length > 0) details.Add("\"" + t.text + "\"");
-                else if (c is UnityEngine.UI.Text ut && ut.text.Length > 0) details.Add("\"" + ut.text + "\"");
+                if (c is TMPro.TMP_Text t && !string.IsNullOrEmpty(t.text)) details.Add("\"" + t.text + "\"");
+                else if (c is UnityEngine.UI.Text ut && !string.IsNullOrEmpty(ut.text)) details.Add("\"" + ut.text + "\"");
                 else if (c is UnityEngine.UI.InputField f) details.Add("[input: \"" + f.text + "\"]");
                 else if (c is UnityEngine.UI.Slider sl) details.Add("[slider " + sl.value.ToString(CultureInfo.InvariantCulture) + "/" + sl.maxValue.ToString(CultureInfo.InvariantCulture) + "]");
                 else if (c is CanvasGroup cg && cg.alpha < 0.01f) details.Add("(transparent)");

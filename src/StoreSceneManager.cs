@@ -101,7 +101,7 @@ public class StoreSceneManager : MonoBehaviour {
 			treasuresGroup.gameObject.SetActive(false);
 			singlesGroup.gameObject.SetActive(false);
 		}
-		if(!IAPManager.instance.storeAvailable)
+		if(IAPManager.instance && !IAPManager.instance.storeAvailable)
 		{
 			IAPManager.instance.Connect();
 		}

@@ -44,7 +44,8 @@ namespace DG.Tweening
 
         internal float StartTime { get { return createdAt + delay; } }
         internal float EndTime { get { return createdAt + delay + duration; } }
-        internal bool TargetGone { get { return target is UnityEngine.Object o && o == null; } }
+        // A destroyed or missing target: the tween is dropped silently, as DOTween's safe mode does.
+        internal bool TargetGone { get { return target == null || (target is UnityEngine.Object o && o == null); } }
 
         internal void Begin()
         {

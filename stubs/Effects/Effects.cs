@@ -51,6 +51,7 @@ public class GUIAnimSystem : MonoBehaviour
     public void MoveInAll() { }
 }
 
-public class FCProp : MonoBehaviour { public GameObject m_Prefab; }
+// The chest opens when sent "Open"; its animation is art, so nothing moves here.
+public class FCProp : MonoBehaviour { public GameObject m_Prefab; void Open() { } }
 
 public class FCParticle : MonoBehaviour { }

@@ -31,7 +31,9 @@ namespace GameServer
                 state.Accounts[name.ToLowerInvariant()] = a;
                 Log("new " + Str(r, "platform") + " account " + name);
             }
-            else if (a.PasswordHash != null) throw Fail("Invalid user name or password");
+            // A password account signs in from the web page only while the page's token (a session of it) is open.
+            else if (a.PasswordHash != null && !(Str(r, "platform") == "web" && state.Sessions.ContainsValue(a.Name.ToLowerInvariant())))
+                throw Fail("Invalid user name or password");
             if (a.Alias == "" && alias != "" && !AliasTaken(alias, a)) a.Alias = alias;
             return OpenSession(a);
         }

@@ -108,7 +108,7 @@ namespace GameServer
         readonly object gate = new object();
         readonly string dataFile;
         string written;
-        State state = new State();
+        internal State state = new State();
         // In memory only: the last chat post each reader got, per room.
         readonly Dictionary<string, long> lastRead = new Dictionary<string, long>();
 

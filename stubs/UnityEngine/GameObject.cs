@@ -100,15 +100,12 @@ namespace UnityEngine
 
         public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
 
+        // The object itself and the children below it that are active themselves (all of them with includeInactive),
+        // whether or not the object itself is shown: the game looks up texts inside panels it has just hidden.
         public T GetComponentInChildren<T>(bool includeInactive)
         {
-            foreach (GameObject go in Engine.Hierarchy(this))
-            {
-                if (!includeInactive && !go.activeInHierarchy) continue;
-                T c = go.GetComponent<T>();
-                if (c != null) return c;
-            }
-            return default(T);
+            T[] found = GetComponentsInChildren<T>(includeInactive);
+            return found.Length > 0 ? found[0] : default(T);
         }
 
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
@@ -116,9 +113,15 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             var list = new List<T>();
-            foreach (GameObject go in Engine.Hierarchy(this))
-                if (includeInactive || go.activeInHierarchy) list.AddRange(go.GetComponents<T>());
+            Collect(this, includeInactive, list);
             return list.ToArray();
+        }
+
+        static void Collect<T>(GameObject go, bool includeInactive, List<T> list)
+        {
+            list.AddRange(go.GetComponents<T>());
+            foreach (Transform child in go.transformComponent.children)
+                if (includeInactive || child.gameObject.activeFlag) Collect(child.gameObject, includeInactive, list);
         }
 
         public T GetComponentInParent<T>()

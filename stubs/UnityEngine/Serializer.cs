@@ -165,7 +165,7 @@ namespace UnityEngine
         {
             foreach (FieldInfo f in Fields(target.GetType()))
             {
-                if (f.GetValue(target) != null) continue;
+                if (f.GetValue(target) != null || Resources.explicitNulls.Contains(new KeyValuePair<object, string>(target, f.Name))) continue;
                 try
                 {
                     object value = Default(f.FieldType, f.Name, owner, depth);
