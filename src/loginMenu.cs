@@ -87,9 +87,10 @@ public class loginMenu : MonoBehaviour
         {
             JSONObject result = new JSONObject(www.text).GetField("result");
             ServerManager.instance.session = result.GetField("session").str;
-            // An account linked to another one signs in as that one.
-            LoginManager.instance.playerName = result.GetField("name").str;
+            // LoginSucceeded remembers the name as typed; an account linked to another one then
+            // plays as that one.
             LoginManager.instance.LoginSucceeded();
+            LoginManager.instance.playerName = ServerManager.instance.player_name = result.GetField("name").str;
         }
         else
         {

@@ -1,0 +1,148 @@
+using System.Linq;
+using Host;
+using UnityEngine;
+using Xunit;
+
+// Sign-in on the platforms, each on its stand-in with the host's settings giving the platform and a user, and the
+// asset download. On the web, setting the game mode after the splash start stands in for the page's URL call.
+public class PlatformSignInTests
+{
+    static void WebStart(@global.gameModes mode)
+    {
+        Engine.Run(1f);
+        @global.gameMode = mode;
+        SignIn.Start();
+    }
+
+    [Fact]
+    public void AKongregateUserSignsInWithThePlayButton()
+    {
+        using (new Files())
+        using (new Session(platform: RuntimePlatform.WebGLPlayer))
+        {
+            Kongregate.isConnected = true;
+            Kongregate.userId = "77";
+            Kongregate.username = "bobcat";
+            Kongregate.authToken = "tok77";
+            WebStart(@global.gameModes.KONGREGATE);
+            Assert.True(SplashSceneManager.instance.KongregatePlayButton.activeSelf);
+            SplashSceneManager.instance.StartKongLogin();
+            SignIn.CreateGeneral(0);
+            Assert.Equal("kong:77", Player.instance.playerName);
+            Assert.Equal("bobcat", Player.instance.displayName);
+        }
+    }
+
+    [Fact]
+    public void AKongregateGuestIsAskedToRegisterThenPlays()
+    {
+        using (new Files())
+        using (new Session(platform: RuntimePlatform.WebGLPlayer))
+        {
+            Kongregate.isConnected = true;
+            WebStart(@global.gameModes.KONGREGATE);
+            Assert.True(SplashSceneManager.instance.KongregateRegisterDialog.activeSelf);
+            SplashSceneManager.instance.StartKongLogin();
+            Assert.Equal("Unable to start Kongregate login - user ID not found.", SplashSceneManager.instance.ErrorMessage.text);
+            SplashSceneManager.instance.ShowRegisterBox();
+            Kongregate.userId = "78";          // the player registers in Kongregate's box
+            Kongregate.username = "carol";
+            Kongregate.authToken = "tok78";
+            Assert.True(SignIn.Until(() => SplashSceneManager.instance.KongregatePlayButton.activeSelf));
+            Assert.True(SignIn.Until(() => !SplashSceneManager.instance.KongregateRegisterDialog.activeSelf));
+            SplashSceneManager.instance.StartKongLogin();
+            Assert.True(SignIn.GeneralShown());
+            Assert.Equal("kong:78", LoginManager.instance.playerName);
+        }
+    }
+
+    [Fact]
+    public void AGooglePlayUserSignsInFromTheDialog()
+    {
+        using (new Files())
+        {
+            GooglePlayGames.PlayGamesPlatform.userId = "4242";
+            GooglePlayGames.PlayGamesPlatform.userName = "Dävid Ångström the Great";
+            using (new Session(platform: RuntimePlatform.Android))
+            {
+                SignIn.Start();
+                Assert.True(SplashSceneManager.instance.googlePlayDialog.activeInHierarchy);
+                SplashSceneManager.instance.ShowGPLogin();
+                SignIn.CreateGeneral(1);
+                Assert.Equal("MOB:4242", Player.instance.playerName);
+                Assert.Equal("David Angstrom t", Player.instance.displayName);
+            }
+        }
+    }
+
+    [Fact]
+    public void WithoutGooglePlayTheAndroidPlayerSignsInByName()
+    {
+        using (new Session(platform: RuntimePlatform.Android))
+        {
+            SignIn.Start();
+            SplashSceneManager.instance.ShowGPLogin();
+            Assert.Equal("Unable to connect to Google Play Games.", SignIn.Shown<PopupDialog>().bodyText.text);
+            SplashSceneManager.instance.ShowManualLogin();
+            Assert.True(SplashSceneManager.instance.LoginPanel.activeInHierarchy);
+            SignIn.Register("alice", "secret1", "alice@example.com");
+            SignIn.LogIn("alice", "secret1");
+            Assert.True(SignIn.GeneralShown());
+        }
+    }
+
+    [Fact]
+    public void TheWebPagesTokenSignsInItsAccountAndAnUnknownTokenIsRefused()
+    {
+        using (var f = new Files())
+        {
+            string token;
+            using (var s = new Session(prefsFile: f.Prefs, dataFile: f.Data))
+            {
+                SignIn.NewPlayer("alice");      // on the site: the account and its open session
+                token = s.Server.state.Sessions.First(x => x.Value == "alice").Key;
+            }
+            using (new Session(platform: RuntimePlatform.WebGLPlayer, prefsFile: f.Prefs2, dataFile: f.Data))
+            {
+                WebStart(@global.gameModes.WEB);
+                WebAutoLogin._webToken = "not-a-token";       // the page's answer
+                Assert.True(SignIn.Until(() => SplashSceneManager.instance.ErrorMessage.text == "Login failed: error = Invalid token"));
+            }
+            WebAutoLogin._webToken = string.Empty;
+            using (new Session(platform: RuntimePlatform.WebGLPlayer, prefsFile: f.Prefs2, dataFile: f.Data))
+            {
+                WebStart(@global.gameModes.WEB);
+                WebAutoLogin._webToken = token;
+                Assert.True(SignIn.AtHome());
+                Assert.Equal("alice", Player.instance.playerName);
+                Assert.Equal(1000, Player.instance.gold);
+            }
+        }
+    }
+
+    [Fact]
+    public void AFailedBundleDownloadOffersTryAgainAndRefresh()
+    {
+        using (var s = new Session())
+        {
+            s.Server.BundlesDown = true;
+            Engine.Run(4f);
+            SplashSceneManager.instance.SelectHighQuality();
+            Assert.True(SignIn.Until(() => SignIn.Shown<ChoiceDialog>() != null));
+            ChoiceDialog c = SignIn.Shown<ChoiceDialog>();
+            Assert.Equal("Connection Failed", c.headerText.text);
+            Assert.Equal("Try Again", c.choice1Button.buttonText.text);
+            Assert.Equal("Refresh", c.choice3Button.buttonText.text);
+            UnityEngine.EventSystems.EventTrigger tryAgain = c.choice1Button.GetComponent<UnityEngine.EventSystems.EventTrigger>();
+            c.Choice1();
+            Assert.False(tryAgain.enabled);
+            Engine.Run(1f);
+            Assert.True(tryAgain.enabled);      // failed again: offered again
+            Assert.True(c.gameObject.activeSelf);
+            s.Server.BundlesDown = false;
+            c.Choice3();
+            Assert.True(SignIn.Until(() => SplashSceneManager.instance.LoginPanel.activeInHierarchy));
+            Assert.True(BundleLoader.instance.finished);
+        }
+    }
+}
