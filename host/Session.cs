@@ -69,12 +69,15 @@ namespace Host
 
         // ---- targets ---------------------------------------------------------------------------------------------
 
-        // TARGET is a component class (its active instance), a static class, or a GameObject path.
+        // TARGET is a component class (its live instance), a static class, or a GameObject path.
         static object Target(string name, out Type type)
         {
             type = FindType(name);
             if (type != null && typeof(Component).IsAssignableFrom(type))
             {
+                // The class's own singleton first (Player.instance is the local player), else its first live instance.
+                object singleton = type.GetField("instance", BindingFlags.Public | BindingFlags.Static)?.GetValue(null);
+                if (singleton is Component c && c) return c;
                 object live = Engine.AllObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<Component>()).FirstOrDefault(type.IsInstanceOfType)
                     ?? Engine.AllObjects().SelectMany(g => g.GetComponents<Component>()).FirstOrDefault(type.IsInstanceOfType);
                 return live;
