@@ -71,6 +71,15 @@ public class ServerManager : MonoBehaviour
         StartCoroutine(WaitForRequest(cmd, DoJSONRequestOverHTTP(json), onSuccess, onFailure, target, successName, failName));
     }
 
+    /// <summary>
+    /// A request whose answer goes only to the given callbacks, for the sign-in client; run it with
+    /// StartCoroutine.
+    /// </summary>
+    public IEnumerator Request(JSONObject json, Action<JSONObject> onSuccess, Action<string> onFailure)
+    {
+        return WaitForRequest(json.GetField("cmd").str, DoJSONRequestOverHTTP(json), onSuccess, onFailure, null, null, null);
+    }
+
     IEnumerator WaitForRequest(string cmd, WWW www, Action<JSONObject> onSuccess, Action<string> onFailure, GameObject target, string successName, string failName)
     {
         // Wait until the request returns.

@@ -40,7 +40,7 @@ public class loginMenu : MonoBehaviour
         json.AddField("cmd", "login");
         json.AddField("name", formNick);
         json.AddField("password", formPassword);
-        StartCoroutine(WaitForLoginRequest(ServerManager.instance.DoJSONRequestOverHTTP(json)));
+        StartCoroutine(ServerManager.instance.Request(json, LoginAnswered, LoginRefused));
     }
 
     public void StartKongLogin()
@@ -74,47 +74,25 @@ public class loginMenu : MonoBehaviour
         json.AddField("name", formNick);
         json.AddField("alias", formAlias);
         json.AddField("platform", platform);
-        StartCoroutine(WaitForLoginRequest(ServerManager.instance.DoJSONRequestOverHTTP(json)));
+        StartCoroutine(ServerManager.instance.Request(json, LoginAnswered, LoginRefused));
     }
 
-    IEnumerator WaitForLoginRequest(WWW www)
+    void LoginAnswered(JSONObject result)
     {
-        // Wait until the request returns.
-        yield return www;
-
-        string errorMsg = ErrorOf(www, "login");
-        if (errorMsg == "null")
-        {
-            JSONObject result = new JSONObject(www.text).GetField("result");
-            ServerManager.instance.session = result.GetField("session").str;
-            // LoginSucceeded remembers the name as typed; an account linked to another one then
-            // plays as that one.
-            LoginManager.instance.LoginSucceeded();
-            LoginManager.instance.playerName = ServerManager.instance.player_name = result.GetField("name").str;
-        }
-        else
-        {
-            if (errorMsg == "Account disabled")
-            {
-                LoginManager.instance.PlayerBanned();
-            }
-            LoginManager.instance.LoginFailed(errorMsg);
-        }
+        ServerManager.instance.session = result.GetField("session").str;
+        // LoginSucceeded remembers the name as typed; an account linked to another one then
+        // plays as that one.
+        LoginManager.instance.LoginSucceeded();
+        LoginManager.instance.playerName = ServerManager.instance.player_name = result.GetField("name").str;
     }
 
-    /// <summary>
-    /// The error text of an answer: the word null on success, as CrewManager reads it.
-    /// </summary>
-    static string ErrorOf(WWW www, string cmd)
+    void LoginRefused(string errorMsg)
     {
-        if (www.error != null)
+        if (errorMsg == "Account disabled")
         {
-            MyUtils.LogError(cmd + " error: " + www.error, false);
-            return www.error;
+            LoginManager.instance.PlayerBanned();
         }
-        MyUtils.Log(cmd + " got request answered: " + www.text, true);
-        JSONObject error = new JSONObject(www.text).GetField("error");
-        return error ? error.ToString().Trim(new char[] { '"' }) : "Unreadable server answer";
+        LoginManager.instance.LoginFailed(errorMsg);
     }
 
     //-----------------------------------------------
@@ -130,25 +108,10 @@ public class loginMenu : MonoBehaviour
         json.AddField("confirm_password", formConfirmPasswordREG);
         json.AddField("email", formEmailREG);
         json.AddField("confirm_email", formConfirmEmailREG);
-        StartCoroutine(WaitForRegistrationRequest(ServerManager.instance.DoJSONRequestOverHTTP(json)));
-    }
-
-    IEnumerator WaitForRegistrationRequest(WWW www)
-    {
-        yield return www;
-
-        string errorMsg = ErrorOf(www, "register");
-        if (errorMsg == "null")
-        {
-            JSONObject result = new JSONObject(www.text).GetField("result");
-            // The server says whether the new account may sign in at once.
-            bool autoLogin = result && result.HasField("auto_login") && result.GetField("auto_login").i == 1;
-            LoginManager.instance.RegistrationSuccess(autoLogin);
-        }
-        else
-        {
-            LoginManager.instance.RegistrationFailed(errorMsg);
-        }
+        // The server says whether the new account may sign in at once.
+        StartCoroutine(ServerManager.instance.Request(json,
+            result => LoginManager.instance.RegistrationSuccess(result && result.HasField("auto_login") && result.GetField("auto_login").i == 1),
+            LoginManager.instance.RegistrationFailed));
     }
 
     //-----------------------------------------------
@@ -161,26 +124,11 @@ public class loginMenu : MonoBehaviour
         JSONObject json = new JSONObject(JSONObject.Type.OBJECT);
         json.AddField("cmd", "send_recovery");
         json.AddField("email", email);
-        StartCoroutine(WaitForRecoveryCodeRequest(ServerManager.instance.DoJSONRequestOverHTTP(json)));
-    }
-
-    IEnumerator WaitForRecoveryCodeRequest(WWW www)
-    {
-        yield return www;
-
-        string errorMsg = ErrorOf(www, "send_recovery");
-        if (errorMsg == "null")
+        StartCoroutine(ServerManager.instance.Request(json, result => LostPasswordDialog.instance.CodeSent(), errorMsg =>
         {
-            LostPasswordDialog.instance.CodeSent();
-        }
-        else if (errorMsg == "Player not found")
-        {
-            LostPasswordDialog.instance.PlayerNotFound();
-        }
-        else
-        {
-            LostPasswordDialog.instance.OtherError(errorMsg);
-        }
+            if (errorMsg == "Player not found") LostPasswordDialog.instance.PlayerNotFound();
+            else LostPasswordDialog.instance.OtherError(errorMsg);
+        }));
     }
 
     /// <summary>
@@ -193,22 +141,11 @@ public class loginMenu : MonoBehaviour
         json.AddField("cmd", "verify_recovery");
         json.AddField("email", recoveryEmail);
         json.AddField("code", code);
-        WWW www = ServerManager.instance.DoJSONRequestOverHTTP(json);
-        yield return www;
-
-        string errorMsg = ErrorOf(www, "verify_recovery");
-        if (errorMsg == "null")
+        return ServerManager.instance.Request(json, result => LostPasswordDialog.instance.CodeAccepted(), errorMsg =>
         {
-            LostPasswordDialog.instance.CodeAccepted();
-        }
-        else if (errorMsg == "Incorrect code")
-        {
-            LostPasswordDialog.instance.CodeIncorrect();
-        }
-        else
-        {
-            LostPasswordDialog.instance.OtherError(errorMsg);
-        }
+            if (errorMsg == "Incorrect code") LostPasswordDialog.instance.CodeIncorrect();
+            else LostPasswordDialog.instance.OtherError(errorMsg);
+        });
     }
 
     public void changePasswordRecoveryCode(string newPassword, string confirmPassword)
@@ -219,21 +156,7 @@ public class loginMenu : MonoBehaviour
         json.AddField("code", recoveryCode);
         json.AddField("password", newPassword);
         json.AddField("confirm_password", confirmPassword);
-        StartCoroutine(WaitForPasswordChangeRequest(ServerManager.instance.DoJSONRequestOverHTTP(json)));
-    }
-
-    IEnumerator WaitForPasswordChangeRequest(WWW www)
-    {
-        yield return www;
-
-        string errorMsg = ErrorOf(www, "reset_password");
-        if (errorMsg == "null")
-        {
-            LostPasswordDialog.instance.PasswordAccepted();
-        }
-        else
-        {
-            LostPasswordDialog.instance.OtherError(errorMsg);
-        }
+        StartCoroutine(ServerManager.instance.Request(json, result => LostPasswordDialog.instance.PasswordAccepted(),
+            LostPasswordDialog.instance.OtherError));
     }
 }
