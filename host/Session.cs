@@ -9,6 +9,7 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 using UnityEngine;
+using UnityEngine.EventSystems;
 
 namespace Host
 {
@@ -56,8 +57,10 @@ namespace Host
                     case "show": Console.WriteLine(Describe(Resolve(rest))); break;
                     case "screen": Console.Write(Screen()); break;
                     case "scene": UnityEngine.SceneManagement.SceneManager.LoadScene(rest); Engine.Step(); break;
+                    case "key": Key(rest); break;
+                    case "background": Background(float.Parse(rest, CultureInfo.InvariantCulture)); break;
                     case "quit": Application.Quit(); break;
-                    default: Console.WriteLine("Commands: wait SECONDS | call TARGET.Method [args] | set TARGET.path VALUE | show TARGET.path | screen | scene NAME | quit"); break;
+                    default: Console.WriteLine("Commands: wait SECONDS | call TARGET.Method [args] | set TARGET.path VALUE | show TARGET.path | screen | scene NAME | key KEY [shift] | background SECONDS | quit"); break;
                 }
             }
             catch (Exception e)
@@ -65,6 +68,25 @@ namespace Host
                 Console.WriteLine("Error: " + (e is TargetInvocationException && e.InnerException != null ? e.InnerException : e).Message);
             }
             return !Engine.QuitRequested;
+        }
+
+        // A key pressed for one frame and released in the next (a KeyCode name, or a digit for the number row), with
+        // Shift held around it when "shift" follows.
+        static void Key(string rest)
+        {
+            string[] words = rest.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            string name = words[0].Length == 1 && char.IsDigit(words[0][0]) ? "Alpha" + words[0] : words[0];
+            Input.Press((KeyCode)Enum.Parse(typeof(KeyCode), name, true), words.Length > 1 && words[1] == "shift");
+        }
+
+        // The application sent to the background (the engine's pause and focus messages), that much game time passing,
+        // and brought back.
+        static void Background(float seconds)
+        {
+            Engine.SetPaused(true);
+            Engine.Run(seconds);
+            Engine.SetPaused(false);
+            Engine.Step();
         }
 
         // ---- targets ---------------------------------------------------------------------------------------------
@@ -83,7 +105,7 @@ namespace Host
                 return live;
             }
             if (type != null) return null;
-            GameObject go = GameObject.Find(name) ?? Engine.AllObjects().FirstOrDefault(g => Path(g) == name || g.name == name);
+            GameObject go = GameObject.Find(name) ?? Engine.AllObjects().OrderBy(g => !g.activeInHierarchy).FirstOrDefault(g => Path(g) == name || g.name == name);
             if (go == null) throw new Exception("no component class or object named " + name);
             type = typeof(GameObject);
             return go;
@@ -119,6 +141,8 @@ namespace Host
                     Component c = go.GetComponents<Component>().FirstOrDefault(x => x.GetType().Name == part);
                     if (c != null) { current = c; type = c.GetType(); continue; }
                 }
+                // A number picks an element of a list, e.g. the second of two same-named list items.
+                if (current is IList items && int.TryParse(part, out int index)) { current = items[index]; type = current?.GetType() ?? typeof(object); continue; }
                 owner = current;
                 Type t = current?.GetType() ?? type;
                 BindingFlags flags = BindingFlags.Public | BindingFlags.NonPublic | (current == null ? BindingFlags.Static : BindingFlags.Instance | BindingFlags.Static);
@@ -205,10 +229,17 @@ namespace Host
                 .FirstOrDefault(m => m.Name == "op_Implicit" && m.ReturnType == t && (m.GetParameters()[0].ParameterType.IsPrimitive || m.GetParameters()[0].ParameterType == typeof(string)));
             if (implicitFrom != null) return implicitFrom.Invoke(null, new[] { Convert(value, implicitFrom.GetParameters()[0].ParameterType) });
             if (value == "null") return null;
+            // A pointer event from the mouse button's name, e.g. OnPointerClick Right for a right click.
+            if (t == typeof(PointerEventData))
+                return new PointerEventData(EventSystem.current) { button = (PointerEventData.InputButton)Enum.Parse(typeof(PointerEventData.InputButton), value, true) };
+            if (t == typeof(object)) return float.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out float number) ? number : (object)value;
             if (typeof(Component).IsAssignableFrom(t) || t == typeof(GameObject))
             {
                 Type found;
-                object target = Target(value, out found);
+                object target;
+                // Else a TARGET.member path, e.g. CardSpots.spots.0.cards.0 for the first card the collection shows.
+                try { target = Target(value, out found); }
+                catch (Exception) when (value.Contains('.')) { target = Resolve(value); }
                 return t == typeof(GameObject) ? ((target as Component)?.gameObject ?? target) : (target as GameObject)?.GetComponent(t) ?? target;
             }
             throw new Exception("can't make a " + t.Name + " from '" + value + "'");

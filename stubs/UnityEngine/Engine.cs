@@ -1,5 +1,5 @@
 // Stand-in for the Unity player loop (the Unity engine is not here): the live objects, the lifecycle messages
-// (Awake, OnEnable, Start, Update, OnDisable, OnDestroy, OnLevelWasLoaded), the frame loop with a fixed simulated
+// (Awake, OnEnable, Start, Update, OnGUI, OnDisable, OnDestroy, OnLevelWasLoaded), the frame loop with a fixed simulated
 // step, coroutines, SendMessage by name, deferred Destroy and scene loading. Messages that throw are logged and the
 // frame goes on. The host and the tests drive it.
 using System;
@@ -407,6 +407,8 @@ namespace UnityEngine
                 try { hook(); }
                 catch (Exception e) { LogException(e); }
             }
+            foreach (MonoBehaviour mb in behaviours.ToList())
+                if (!mb.destroyed && mb.enabledState && mb.started) Call(mb, "OnGUI");
             ResumeCoroutines(true);
             ProcessDestroys();
         }

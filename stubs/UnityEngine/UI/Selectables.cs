@@ -1,5 +1,6 @@
 // Stand-in for Unity UI's selectables (UnityEngine.UI; the Unity engine is not here): Selectable and its Button,
-// Toggle, Slider and InputField keep their values; a click on a Button calls its onClick listeners.
+// Toggle, Slider and InputField keep their values; a click on a Button calls its onClick listeners, Return in the selected
+// InputField its onEndEdit.
 using System;
 using UnityEngine;
 using UnityEngine.Events;
@@ -59,6 +60,17 @@ namespace UnityEngine.UI
         public void OnPointerClick(PointerEventData eventData)
         {
             if (eventData.button == PointerEventData.InputButton.Left) ActivateInputField();
+        }
+
+        [Serializable]
+        public class SubmitEvent : UnityEvent { }
+
+        // Return in the selected field ends the edit, in the frame the key goes down.
+        public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
+
+        void Update()
+        {
+            if (EventSystem.current != null && EventSystem.current.currentSelectedGameObject == gameObject && Input.GetKeyDown(KeyCode.Return)) onEndEdit.Invoke();
         }
     }
 }
