@@ -141,7 +141,7 @@ public class Player : MonoBehaviour
     public CodeStage.AntiCheat.ObscuredTypes.ObscuredInt nextColiMission = 0;
     public CodeStage.AntiCheat.ObscuredTypes.ObscuredInt forfeitCount = 0;
     CodeStage.AntiCheat.ObscuredTypes.ObscuredInt m_elo = 0;
-    public CodeStage.AntiCheat.ObscuredTypes.ObscuredInt eloScore = 0;
+    public CodeStage.AntiCheat.ObscuredTypes.ObscuredInt eloScore { get { return m_elo; } set { m_elo = value; } }
     public CodeStage.AntiCheat.ObscuredTypes.ObscuredInt newElo = -1; //used for shipyard leaderboards (level screen only)
     CodeStage.AntiCheat.ObscuredTypes.ObscuredInt m_eloBest = 0;
     public CodeStage.AntiCheat.ObscuredTypes.ObscuredInt tourneyElo = 0;
