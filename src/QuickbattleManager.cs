@@ -659,6 +659,7 @@ public class QuickbattleManager : MonoBehaviour
         currentOpponent = tempMission;
         MyUtils.Log("revenge set opponent to " + tempMission, false);
         currentOpponent.opponentDisplayName = duelData.attackerNameAlias;
+        currentOpponent.opponentName = duelData.attackerName;
         currentOpponent.goldReward = DuelsManager.instance.revengeGoldReward;
         currentOpponent.XPReward = DuelsManager.instance.revengeXPReward;
         currentOpponent.cards = duelData.attackerDeck.cards;
