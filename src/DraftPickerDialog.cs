@@ -231,6 +231,8 @@ public class DraftPickerDialog : MonoBehaviour
             card.transform.SetParent(drawSpots[i].transform);
             card.cardConfigurator.displayMode = CardConfigurator.displayModes.DECK;
             card.ConfigureAll();
+            // A spot first shown this frame has not started; its Start would clear the card it holds.
+            drawSpots[i].Initialize();
             drawSpots[i].add(card, true);
             drawSpots[i].GetComponent<FadeInOnEnable>().DoFade();
             madeCards.Add(card);

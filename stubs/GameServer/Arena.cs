@@ -42,6 +42,21 @@ namespace GameServer
             return new JsonObject { ["missions"] = missions };
         }
 
+        const int ArenaK = 32;   // as the game's @global.kFactor
+
+        // The defender is away when attacked, so the server settles its side: the rating moves by the Elo result
+        // against the attacker, and a defence won earns that much fame, as a won battle does in the game. Both go
+        // into the defender's record too, which the game reads at sign-in.
+        void SettleDefense(Account defender, int attackerElo, bool attackerWon)
+        {
+            double expected = 1 / (1 + Math.Pow(10, (attackerElo - defender.Elo) / 400.0));
+            int change = (int)Math.Round(ArenaK * ((attackerWon ? 0 : 1) - expected));
+            defender.Elo = Math.Max(0, defender.Elo + change);
+            if (!(defender.Save is JsonObject save)) return;
+            save["eloScore"] = defender.Elo;
+            if (change > 0) save["bountyXP"] = (save["bountyXP"]?.GetValue<int>() ?? 0) + change;
+        }
+
         JsonNode GetOpponents(JsonObject r)
         {
             Account me = Me(r);
@@ -122,12 +137,14 @@ namespace GameServer
             return t.Entries.Where(e => Find(e.Key) != null).OrderByDescending(e => e.Value.Elo).ThenBy(e => e.Key).ToList();
         }
 
-        // The current tourney and the next ones, for the entry and schedule dialogs.
+        // The current tourney and the next ones, for the entry and schedule dialogs, up to the first repeated type:
+        // the game keeps one set of times per type.
         JsonNode GetTourneyInfo(JsonObject r)
         {
             int index = TourneyIndex();
             var tourneys = new JsonArray();
-            for (int i = index; i < index + 4; i++)
+            var types = new HashSet<int>();
+            for (int i = index; i < index + 4 && types.Add(TourneyType(i)); i++)
                 tourneys.Add(new JsonObject { ["type"] = TourneyType(i), ["start_time"] = Stamp(TourneyStartTime(i)), ["end_time"] = Stamp(TourneyStartTime(i + 1)) });
             Tourney t = CurrentTourney(false);
             Account a = Find(Str(r, "name"));

@@ -130,6 +130,7 @@ namespace GameServer
             };
             state.Duels.Add(d);
             if (state.Duels.Count > 1000) state.Duels.RemoveAt(0);
+            SettleDefense(defender, d.AttackerElo, d.Win);
             return new JsonObject { ["id"] = d.Id };
         }
 
