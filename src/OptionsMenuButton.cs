@@ -21,7 +21,8 @@ public class OptionsMenuButton : MonoBehaviour
     {
         optionsMenuObject.SetActive(true);
         optionsMenuObject.transform.SetAsLastSibling();
-        optionsMenuObject.GetComponent<PanelHideShow>().Show();
+        // Show reads the current settings into the controls (and shows the panel), which CloseMenu compares against.
+        optionsMenu.Show();
     }
 
     public void Update()
