@@ -16,6 +16,8 @@ public class MissionSceneManager : MonoBehaviour {
 	public Airship airShip;
     MissionPin selectedPin;
     MissionGroup selectedGroup;
+    // The group of the mission played last: the map may already have moved on to the next area when its rewards are given.
+    MissionGroup playedGroup;
 	public MissionPin firstMission;
     public TalkMaker talkMaker;
     MissionData currentMission;
@@ -85,7 +87,7 @@ public class MissionSceneManager : MonoBehaviour {
        	}
        	else
        	{
-       		selectedGroup = MissionManager.instance.FindGroup(groupName);
+       		selectedGroup = playedGroup = MissionManager.instance.FindGroup(groupName);
 	       		for(int i=0; i<missionPins.Length; i++)
 				{
 					if(missionPins[i].missionGroup.groupName == groupName)
@@ -421,7 +423,7 @@ public class MissionSceneManager : MonoBehaviour {
 		areaCompleteDialog.gameObject.GetComponent<PanelHideShow>().Show();
 		areaCompleteDialog.title = "Area Cleared";
 
-		string groupName = selectedGroup.displayName;
+		string groupName = playedGroup.displayName;
 		areaCompleteDialog.description = "<color=green>" + groupName + "</color> has been completed.";
 		int gold = MissionManager.instance.goldToAward;
 		// goldToAward is cleared before the gold is added, so a second call grants nothing.
@@ -433,7 +435,7 @@ public class MissionSceneManager : MonoBehaviour {
 		
 		areaCompleteDialog.StartAnim();
 
-		int stars = selectedGroup.completeRank;
+		int stars = playedGroup.completeRank;
 		// goldStars needs an entry per earned star, at least 3; each star appears half a second
 		// after the one before, from 1 second.
 		for(int i=0; i<stars; i++)

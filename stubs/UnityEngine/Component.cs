@@ -71,6 +71,18 @@ namespace UnityEngine
             return Engine.StartCoroutine(this, routine);
         }
 
+        // By name, as PlayMaker's Start Coroutine action runs a script's coroutine (private ones too), with its argument.
+        public Coroutine StartCoroutine(string methodName, object value = null)
+        {
+            System.Reflection.MethodInfo m = Engine.FindMessage(GetType(), methodName, value == null ? 0 : 1);
+            if (m == null || !typeof(IEnumerator).IsAssignableFrom(m.ReturnType))
+            {
+                Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
+                return null;
+            }
+            return StartCoroutine((IEnumerator)Engine.Invoke(this, m, value == null ? null : new[] { value }));
+        }
+
         public void StopCoroutine(IEnumerator routine)
         {
             foreach (Coroutine c in coroutines.ToArray())
