@@ -53,12 +53,17 @@ static class Arena
     }
 
     // With the chest slots full the arena warns once (a process-wide flag), and the battle goes on.
-    public static void WinBattle(BountyWindow opponent)
+    public static void Fight(BountyWindow opponent)
     {
         opponent.BattleNow();
         Engine.Run(0.2f);
         if (ArenaSceneManager.instance && ArenaSceneManager.instance.noChestRoomDialog.activeSelf) ArenaSceneManager.instance.OkNoChest();
-        Assert.True(SignIn.Until(() => SceneManager.GetActiveScene().name == "battle" && GamePlayer.instance));
+        Assert.True(SignIn.Until(() => SceneManager.GetActiveScene().name == "battle" && GamePlayer.instance && GamePlayer.instance.battleStarted));
+    }
+
+    public static void WinBattle(BountyWindow opponent)
+    {
+        Fight(opponent);
         Engine.Run(2f);
         GamePlayer.instance.IWin();
         Engine.Run(4f);
@@ -205,8 +210,7 @@ public class ArenaTests
                 Assert.Null(TreasureManager.instance.GetItem("Potion of Vision"));
                 SignIn.Shown<VisionPopup>().Close();
                 int elo = Player.instance.eloScore;
-                bob.BattleNow();
-                Assert.True(SignIn.Until(() => SceneManager.GetActiveScene().name == "battle" && GamePlayer.instance && GamePlayer.instance.battleStarted));
+                Arena.Fight(bob);
                 GamePlayer.instance.ForfeitBattle();
                 GamePlayer.instance.ForfeitConfirmed();
                 Assert.True(SignIn.Until(() => SignIn.Shown<DefeatDialog>() && SignIn.Shown<DefeatDialog>().isActiveAndEnabled));
