@@ -280,7 +280,7 @@ public class Card : MonoBehaviour, IPointerClickHandler
 
         if (this)
         {
-            cardConfigurator.ConfigureStats(null);
+            cardConfigurator.ConfigureStats(cardData);
 
             GameObject bubble = Factory.MakeObject("BubbleText", null, true);
             bubble.transform.SetParent(Factory.instance.textContainer, false);

@@ -688,7 +688,7 @@ public class GamePlayer : MonoBehaviour {
                         }
 
                         stagingCard.cardConfigurator.showNeedsTargetsText = targetsText;
-                        stagingCard.cardConfigurator.ConfigureStats();
+                        stagingCard.cardConfigurator.ConfigureStats(stagingCard.cardData);
 
                     }
 
@@ -1763,7 +1763,8 @@ public class GamePlayer : MonoBehaviour {
 
 				if(playerTurn == 1) {
 					statusText.text = "<color=white>Turn " + (turnCounter + 1) + ": </color>" + Player.instance.displayName + " was unable to draw a card and <color=red> took 2 damage </color>";				
-					if(Player.instance.health <= 0) playerDiedByNoCards = true;
+					// Outside solver mode the damage lands after its effect delay, so the amount still to come counts.
+					if(Player.instance.health - (solverMode ? 0 : Player.instance.lastDamageAmount) <= 0) playerDiedByNoCards = true;
 					
 				} else {
 					statusText.text =  "<color=white>Turn " + (turnCounter + 1) + ": </color>" + Player.opponentInstance.displayName + " was unable to draw a card and <color=red> took 2 damage </color>";
