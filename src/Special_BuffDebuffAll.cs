@@ -85,8 +85,8 @@ public class Special_BuffDebuffAll : MonoBehaviour
 
             case Special_BuffDebuffAll.targetTypes.ALL:
                 {
-                    targetSpots = CardSpots.instance.GetSpots(p: 0, t: CardSpot.types.PLAY);
-                    // The ALL case adds to the list returned for player 0, so the index i, and
+                    targetSpots = new List<CardSpot>(CardSpots.instance.GetSpots(p: 0, t: CardSpot.types.PLAY));
+                    // The ALL case adds to a copy of player 0's list, so the index i, and
                     // with it each card's delay, keeps counting across both sides.
                     targetSpots.AddRange(CardSpots.instance.GetSpots(p: 1, t: CardSpot.types.PLAY));
                     break;

@@ -47,8 +47,8 @@ public class Special_MagicVortex : MonoBehaviour {
                 }
                 break;
             case targetTypes.ALL:
-                validTargets = CardSpots.instance.GetSpots(0, CardSpot.types.PLAY);
-                // For ALL, player 0's spots come first, so the effect delays keep running on into
+                validTargets = new List<CardSpot>(CardSpots.instance.GetSpots(0, CardSpot.types.PLAY));
+                // For ALL, a copy of player 0's spots comes first, so the effect delays keep running on into
                 // player 1's.
                 validTargets.AddRange(CardSpots.instance.GetSpots(1, CardSpot.types.PLAY));
                 break;
