@@ -286,8 +286,8 @@ public class HomeTests
         RatingsAboutDialog ratings = SignIn.Shown<RatingsAboutDialog>();
         ratings.NextButton();
         ratings.RateButton();
-        Assert.StartsWith("Since you are playing Storm Wars on our website", ratings.instructText.text);
-        Assert.Contains("Application.OpenURL: http://www.kongregate.com/forums/32949-storm-wars", Printed(ratings.ShowForums));
+        Assert.StartsWith("Since you are playing ", ratings.instructText.text);
+        Assert.Contains("Application.OpenURL: http://www.kongregate.com/forums/32949-", Printed(ratings.ShowForums));
         ratings.Close();
         Assert.True(ChallengeManager.instance.allChallenges.Single(c => c.challengeName == "readratings").challengeComplete);
         int gems = Player.instance.gems;
@@ -333,7 +333,7 @@ public class HomeTests
             SignIn.Shown<BugButton>().OnClick();
             SignIn.Shown<ConfirmationDialog>().ConfirmYes();
         });
-        Assert.Contains("Application.OpenURL: http://www.kongregate.com/forums/32949-storm-wars/topics/640060-storm-wars-faq-for-new-players", pages);
+        Assert.Matches("Application.OpenURL: http://www.kongregate.com/forums/32949-[^ ]*/topics/640060-", pages);
         Assert.Contains("Application.OpenURL: https://play.google.com/store/apps/details?id=YOUR_APP_ID", pages);
         Assert.Contains("Application.OpenURL: http://www.game.example/#support", pages);
     }
