@@ -158,6 +158,43 @@ public class HomeTests
         }
     }
 
+    // H9: alice, captain of a crew the server keeps, invites bob from the crew options; bob accepts it from his mail.
+    [Fact]
+    public void ACrewInviteFromMailIsAccepted()
+    {
+        using (var files = new Files())
+        {
+            using (new Session(prefsFile: files.Prefs2, dataFile: files.Data)) SignIn.NewPlayer("bob");
+            GameServer.Crew crew;
+            using (var s = new Session(prefsFile: files.Prefs, dataFile: files.Data))
+            {
+                SignIn.NewPlayer("alice");
+                crew = Crews.Make(s, "Alpha Pack");
+                Crews.Join(s, crew, 2);
+                Crews.Enter();
+                Crews.Click("CrewPanel/MyCrew/Options");
+                Engine.Run(1f);
+                Crews.Click("CrewOptions/Invite");
+                InvitePlayersDialog.instance.nameInputs[0].text = "bob";
+                InvitePlayersDialog.instance.OkButton();
+                Assert.True(SignIn.Until(() => s.Server.state.Mail.Any(m => m.To == "bob" && m.Type == "crew_invite")));
+            }
+            using (var s = new Session(prefsFile: files.Prefs2, dataFile: files.Data))
+            {
+                SignIn.Start();
+                SignIn.LogIn("bob", "bobpw1");
+                Assert.True(SignIn.AtHome());
+                SignIn.Shown<TopRightMenu>().EventsButton();
+                Engine.Run(2f);
+                EventsPopup.instance.itemList.items.Select(i => i.GetComponent<MailItem>()).Single(m => m.mail.type == "crew_invite").ActionButton();
+                Engine.Run(1f);
+                Crews.Yes();
+                Assert.True(SignIn.Until(() => SceneManager.GetActiveScene().name == "crew"));
+                Assert.Equal(crew.Id, s.Server.state.Accounts["bob"].CrewId);
+            }
+        }
+    }
+
     static MessagesPanel OpenChat()
     {
         SignIn.Shown<TopRightMenu>().ChatButton();
