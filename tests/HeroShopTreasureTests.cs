@@ -33,6 +33,17 @@ public class HeroShopTreasureTests
 
     static T Item<T>(ItemListManager list, int i) where T : Component { return list.items[i].GetComponent<T>(); }
 
+    // A guest from the start, in the shop's gems tab.
+    static void GuestInGemsTab()
+    {
+        Engine.Run(1f);
+        LoginManager.instance.GuestButtonClicked();
+        SignIn.CreateGeneral(0);
+        Enter("shop");
+        StoreSceneManager.instance.SelectGems();
+        Engine.Run(1f);
+    }
+
     [Fact]
     public void TheShopSellsPacksTreasuresAndSingleCardsAndRefusesWhatThePlayerCannotPay()
     {
@@ -119,12 +130,7 @@ public class HeroShopTreasureTests
         // P5/P6 on Android: the store never connects
         using (new Session("splash", RuntimePlatform.Android))
         {
-            Engine.Run(1f);
-            LoginManager.instance.GuestButtonClicked();
-            SignIn.CreateGeneral(0);
-            Enter("shop");
-            StoreSceneManager.instance.SelectGems();
-            Engine.Run(1f);
+            GuestInGemsTab();
             Product(StoreSceneManager.instance.gemsGroup, "Gem Pouch").BuyButtonClicked();
             Assert.True(Shows("Unable to connect to IAP store."));
             StoreSceneManager.instance.BackButtonPressed();
@@ -143,12 +149,7 @@ public class HeroShopTreasureTests
         // P5/P6 in a browser without Kongregate: the card payment is not offered; P9: the card form only logs
         using (new Session("splash", RuntimePlatform.WebGLPlayer))
         {
-            Engine.Run(1f);
-            LoginManager.instance.GuestButtonClicked();
-            SignIn.CreateGeneral(0);
-            Enter("shop");
-            StoreSceneManager.instance.SelectGems();
-            Engine.Run(1f);
+            GuestInGemsTab();
             PurchaseData gems = Product(StoreSceneManager.instance.gemsGroup, "Gem Pouch").purchaseData;
             Product(StoreSceneManager.instance.gemsGroup, "Gem Pouch").BuyButtonClicked();
             Assert.StartsWith("Credit card payments for the web version", CreditChargePopup.instance.descriptionText.text);
