@@ -1,5 +1,6 @@
 // The start: dotnet run --project host -- [scene] [--platform P] [--prefs FILE] [--data FILE]
 //   [--kongregate USERID:NAME:TOKEN] [--googleplay ID:NAME]  (a signed-in platform user; none by default)
+//   [--page URL] [--webtoken TOKEN]  (the WebGL build's page address and its visitor's sign-in token; none by default)
 // Then one typed command a line (see Session.Execute); the session ends at "quit" or the end of the input.
 using System;
 using UnityEngine;
@@ -31,6 +32,8 @@ namespace Host
                         GooglePlayGames.PlayGamesPlatform.userId = gp[0];
                         GooglePlayGames.PlayGamesPlatform.userName = gp.Length > 1 ? gp[1] : gp[0];
                         break;
+                    case "--page": WebPage.Address = args[++i]; break;
+                    case "--webtoken": WebPage.token = args[++i]; break;
                     default: scene = args[i]; break;
                 }
             }

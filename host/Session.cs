@@ -21,6 +21,7 @@ namespace Host
         {
             Engine.Reset();
             Application.platform = platform;
+            WebPage.Serve(typeof(SplashSceneManager).Assembly);
             PlayerPrefs.FilePath = prefsFile;
             Server = new GameServer.Server(dataFile);
             Scenes.Install();
@@ -34,7 +35,7 @@ namespace Host
         {
             var persistent = Resources.Load("Persistent") as GameObject;
             BundleLoader loader = persistent == null ? null : persistent.GetComponentInChildren<BundleLoader>(true);
-            if (loader != null) loader.liveURL = Server.BundleUrl;
+            if (loader != null) loader.liveURL = loader.testURL = loader.fbURL = Server.BundleUrl;
             ServerManager client = persistent == null ? null : persistent.GetComponentInChildren<ServerManager>(true);
             if (client != null) client.serverURL = Server.Url;
         }

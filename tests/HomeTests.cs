@@ -262,7 +262,7 @@ public class HomeTests
     }
 
     // What the game prints (opened pages, platform boxes, logs) while the action runs.
-    static string Printed(Action action)
+    internal static string Printed(Action action)
     {
         var output = new StringWriter();
         TextWriter console = Console.Out;
@@ -376,30 +376,13 @@ public class HomeTests
     }
 
     [Fact]
-    public void KongregateAndCardPaymentsFindNothingPaid()
+    public void OnTheWebACardPaymentIsDeclined()
     {
         using (var f = new Files())
         {
-            using (new Session(platform: RuntimePlatform.WebGLPlayer, prefsFile: f.Prefs, dataFile: f.Data))
-            {
-                Kongregate.isConnected = true;
-                Kongregate.userId = "77";
-                Kongregate.username = "kate";
-                Kongregate.authToken = "tok77";
-                Engine.Run(1f);
-                @global.gameMode = @global.gameModes.KONGREGATE;
-                SignIn.Start();
-                SplashSceneManager.instance.StartKongLogin();
-                string printed = Printed(() => SignIn.CreateGeneral(0));
-                Assert.Contains("Kong inventory check - no items found", printed);
-                Assert.Contains("Kongregate: would show the invite-friends box", Printed(HomeSceneManager.instance.ShowInviteFriends));
-                Assert.False(KongInventoryCheck.instance.gemDialog.gameObject.activeSelf);
-                Kongregate.isConnected = false;
-            }
             using (var s = new Session(platform: RuntimePlatform.WebGLPlayer, prefsFile: f.Prefs2, dataFile: f.Data))
             {
                 Engine.Run(1f);
-                @global.gameMode = @global.gameModes.WEB;
                 @global.paywallEnabled = true;
                 try
                 {

@@ -4,32 +4,40 @@ using UnityEngine;
 using Xunit;
 
 // Sign-in on the platforms, each on its stand-in with the host's settings giving the platform and a user, and the
-// asset download. On the web, setting the game mode after the splash start stands in for the page's URL call.
+// asset download. On the web the page's address (the host's --page) picks the mode and the page answers its token.
 public class PlatformSignInTests
 {
-    static void WebStart(@global.gameModes mode)
-    {
-        Engine.Run(1f);
-        @global.gameMode = mode;
-        SignIn.Start();
-    }
+    const string KongregatePage = "https://www.kongregate.com/games/studio/cards";
 
     [Fact]
-    public void AKongregateUserSignsInWithThePlayButton()
+    public void OnAKongregatePageTheUserPlaysToHomeWhereItsItemsAreCredited()
     {
         using (new Files())
-        using (new Session(platform: RuntimePlatform.WebGLPlayer))
         {
+            WebPage.Address = KongregatePage;
             Kongregate.isConnected = true;
             Kongregate.userId = "77";
-            Kongregate.username = "bobcat";
+            Kongregate.username = "kate";
             Kongregate.authToken = "tok77";
-            WebStart(@global.gameModes.KONGREGATE);
-            Assert.True(SplashSceneManager.instance.KongregatePlayButton.activeSelf);
-            SplashSceneManager.instance.StartKongLogin();
-            SignIn.CreateGeneral(0);
-            Assert.Equal("kong:77", Player.instance.playerName);
-            Assert.Equal("bobcat", Player.instance.displayName);
+            using (new Session(platform: RuntimePlatform.WebGLPlayer))
+            {
+                SignIn.Start();
+                Assert.Equal(@global.gameModes.KONGREGATE, @global.gameMode);
+                Assert.True(SplashSceneManager.instance.KongregatePlayButton.activeSelf);
+                SplashSceneManager.instance.StartKongLogin();
+                SignIn.CreateGeneral(0);
+                Assert.True(SignIn.AtHome());
+                Assert.Equal("kong:77", Player.instance.playerName);
+                Assert.Equal("kate", Player.instance.displayName);
+                Assert.False(KongInventoryCheck.instance.gemDialog.gameObject.activeSelf);      // nothing bought
+                Assert.Contains("Kongregate: would show the invite-friends box", HomeTests.Printed(HomeSceneManager.instance.ShowInviteFriends));
+
+                Kongregate.items = new[] { "501", "gems_80", "1" };         // bought on the site
+                int gems = Player.instance.gems;
+                KongInventoryCheck.instance.CheckInventory();
+                Assert.True(SignIn.Until(() => KongInventoryCheck.instance.gemDialog.gameObject.activeSelf));
+                Assert.Equal(gems + 80, (int)Player.instance.gems);
+            }
         }
     }
 
@@ -37,22 +45,25 @@ public class PlatformSignInTests
     public void AKongregateGuestIsAskedToRegisterThenPlays()
     {
         using (new Files())
-        using (new Session(platform: RuntimePlatform.WebGLPlayer))
         {
+            WebPage.Address = KongregatePage;
             Kongregate.isConnected = true;
-            WebStart(@global.gameModes.KONGREGATE);
-            Assert.True(SplashSceneManager.instance.KongregateRegisterDialog.activeSelf);
-            SplashSceneManager.instance.StartKongLogin();
-            Assert.Equal("Unable to start Kongregate login - user ID not found.", SplashSceneManager.instance.ErrorMessage.text);
-            SplashSceneManager.instance.ShowRegisterBox();
-            Kongregate.userId = "78";          // the player registers in Kongregate's box
-            Kongregate.username = "carol";
-            Kongregate.authToken = "tok78";
-            Assert.True(SignIn.Until(() => SplashSceneManager.instance.KongregatePlayButton.activeSelf));
-            Assert.True(SignIn.Until(() => !SplashSceneManager.instance.KongregateRegisterDialog.activeSelf));
-            SplashSceneManager.instance.StartKongLogin();
-            Assert.True(SignIn.GeneralShown());
-            Assert.Equal("kong:78", LoginManager.instance.playerName);
+            using (new Session(platform: RuntimePlatform.WebGLPlayer))
+            {
+                SignIn.Start();
+                Assert.True(SplashSceneManager.instance.KongregateRegisterDialog.activeSelf);
+                SplashSceneManager.instance.StartKongLogin();
+                Assert.Equal("Unable to start Kongregate login - user ID not found.", SplashSceneManager.instance.ErrorMessage.text);
+                SplashSceneManager.instance.ShowRegisterBox();
+                Kongregate.userId = "78";          // the player registers in Kongregate's box
+                Kongregate.username = "carol";
+                Kongregate.authToken = "tok78";
+                Assert.True(SignIn.Until(() => SplashSceneManager.instance.KongregatePlayButton.activeSelf));
+                Assert.True(SignIn.Until(() => !SplashSceneManager.instance.KongregateRegisterDialog.activeSelf));
+                SplashSceneManager.instance.StartKongLogin();
+                Assert.True(SignIn.GeneralShown());
+                Assert.Equal("kong:78", LoginManager.instance.playerName);
+            }
         }
     }
 
@@ -102,17 +113,18 @@ public class PlatformSignInTests
                 SignIn.NewPlayer("alice");      // on the site: the account and its open session
                 token = s.Server.state.Sessions.First(x => x.Value == "alice").Key;
             }
+            WebPage.Address = "https://cards.example/play";
+            WebPage.token = "not-a-token";
             using (new Session(platform: RuntimePlatform.WebGLPlayer, prefsFile: f.Prefs2, dataFile: f.Data))
             {
-                WebStart(@global.gameModes.WEB);
-                WebAutoLogin._webToken = "not-a-token";       // the page's answer
+                SignIn.Start();
                 Assert.True(SignIn.Until(() => SplashSceneManager.instance.ErrorMessage.text == "Login failed: error = Invalid token"));
             }
             WebAutoLogin._webToken = string.Empty;
+            WebPage.token = token;
             using (new Session(platform: RuntimePlatform.WebGLPlayer, prefsFile: f.Prefs2, dataFile: f.Data))
             {
-                WebStart(@global.gameModes.WEB);
-                WebAutoLogin._webToken = token;
+                SignIn.Start();
                 Assert.True(SignIn.AtHome());
                 Assert.Equal("alice", Player.instance.playerName);
                 Assert.Equal(1000, Player.instance.gold);

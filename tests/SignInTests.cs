@@ -20,6 +20,8 @@ sealed class Files : IDisposable
         Kongregate.isConnected = Kongregate.isGuest = false;
         Kongregate.userId = "0";
         Kongregate.username = Kongregate.authToken = "";
+        Kongregate.items = new string[0];
+        WebPage.Address = WebPage.token = "";
         GooglePlayGames.PlayGamesPlatform.userId = GooglePlayGames.PlayGamesPlatform.userName = null;
         WebAutoLogin._webToken = string.Empty;
     }

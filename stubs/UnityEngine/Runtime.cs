@@ -30,6 +30,7 @@ namespace UnityEngine
         public static void ExternalCall(string functionName, params object[] args)
         {
             Debug.Log("Application.ExternalCall: " + functionName + "(" + string.Join(", ", args) + ")");
+            WebPage.Call(functionName, args);
         }
 
         public static void Quit()
