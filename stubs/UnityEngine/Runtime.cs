@@ -93,7 +93,7 @@ namespace UnityEngine
         static uint x, y, z, w;
         static int seedValue;
 
-        static Random() { seed = 0; }
+        static Random() { seed = (int)DateTime.Now.Ticks; }
 
         public static int seed
         {
