@@ -95,6 +95,7 @@ public class CrewRewardsChecker : MonoBehaviour {
 					if (chestAwarded) {
 						saveImmediately = true;
 					}
+					StartCoroutine(CheckNext(0f));
 				}
 				break;
 			case states.AWARD_DEF_CHEST:

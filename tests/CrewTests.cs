@@ -234,67 +234,81 @@ public class CrewTests
     [Fact]
     public void ACrewBattleNeedsAnOfficerAndFiveMembersThenIsFoughtAndEndsWithResultsAndAChest()
     {
-        using (var s = new Session())
+        using (var files = new Files())
         {
-            SignIn.NewPlayer("alice");
-            Crew mine = Crews.Make(s, "Alpha Pack"), them = Crews.Make(s, "Beta Band");
-            foreach (string n in new[] { "bob", "carol", "dave" }) Crews.Member(s, n, mine);
-            Crews.Member(s, "frank", them, 2);
-            Crews.Member(s, "gina", them);
-            Crews.Join(s, mine, 0);
-            Crews.FullArmy();
-            Crews.Enter();
-            Crews.Click("Tabs/Battles");
-            Engine.Run(1f);
-            Assert.Equal("Your captain or quartermaster can start a crew battle at any time.", CrewBattles.instance.noAttackText.text);
-            Assert.False(CrewBattles.instance.attackButton.gameObject.activeSelf);
-
-            s.Server.state.Accounts["alice"].CrewPriv = 2;
-            CrewSceneManager.instance.RefreshCrew();
-            Engine.Run(2f);
-            CrewBattles.instance.Refresh();
-            CrewBattles.instance.AttackButton();
-            Engine.Run(1f);
-            Assert.Equal("You must have at least 5 crew members to start a crew battle.", Crews.Popup());
-            Crews.Member(s, "erin", mine);
-            CrewSceneManager.instance.RefreshCrew();
-            Engine.Run(2f);
-            CrewBattles.instance.AttackButton();
-            Engine.Run(2f);
-            CrewBattles.instance.crewList.items.Single().GetComponent<CrewItem>().JoinButton();
-            Crews.Yes();
-            Assert.Equal("Beta Band", mine.Off.Crew);
-            Assert.Equal("Alpha Pack", them.Def.Crew);
-            Assert.Equal(2, s.Server.state.Mail.Count(m => m.Type == "crew_battle" && (m.To == "frank" || m.To == "gina")));
-
-            CrewBattles.instance.AttackButton();
-            Engine.Run(2f);
-            ChooseCrewOpponent.instance.BattleButton();
-            Assert.True(SignIn.Until(() => SceneManager.GetActiveScene().name == "battle" && GamePlayer.instance));
-            Engine.Run(2f);
-            Assert.Equal(GamePlayer.gameModes.CREWOFFENSE, GamePlayer.instance.gameMode);
-            GamePlayer.instance.IWin();
-            Assert.True(SignIn.Until(() => mine.Off.Wins == 1));
-
-            s.Server.Clock = () => DateTime.UtcNow.AddHours(12.5);
-            int gold = Player.instance.gold;
-            for (int i = 0; i < 10 && SceneManager.GetActiveScene().name == "battle"; i++)
+            int gold;
+            using (var s = new Session(prefsFile: files.Prefs, dataFile: files.Data))
             {
-                Engine.Run(3f);
-                if (SignIn.Shown<LevelUpPopup>() && SignIn.Shown<LevelUpPopup>().gameObject.activeInHierarchy) SignIn.Shown<LevelUpPopup>().CloseDialog();
-                else if (SignIn.Shown<RewardWindow>() && SignIn.Shown<RewardWindow>().gameObject.activeInHierarchy) SignIn.Shown<RewardWindow>().CloseDialog();
+                SignIn.NewPlayer("alice");
+                Crew mine = Crews.Make(s, "Alpha Pack"), them = Crews.Make(s, "Beta Band");
+                foreach (string n in new[] { "bob", "carol", "dave" }) Crews.Member(s, n, mine);
+                Crews.Member(s, "frank", them, 2);
+                Crews.Member(s, "gina", them);
+                Crews.Join(s, mine, 0);
+                Crews.FullArmy();
+                Crews.Enter();
+                Crews.Click("Tabs/Battles");
+                Engine.Run(1f);
+                Assert.Equal("Your captain or quartermaster can start a crew battle at any time.", CrewBattles.instance.noAttackText.text);
+                Assert.False(CrewBattles.instance.attackButton.gameObject.activeSelf);
+
+                s.Server.state.Accounts["alice"].CrewPriv = 2;
+                CrewSceneManager.instance.RefreshCrew();
+                Engine.Run(2f);
+                CrewBattles.instance.Refresh();
+                CrewBattles.instance.AttackButton();
+                Engine.Run(1f);
+                Assert.Equal("You must have at least 5 crew members to start a crew battle.", Crews.Popup());
+                Crews.Member(s, "erin", mine);
+                CrewSceneManager.instance.RefreshCrew();
+                Engine.Run(2f);
+                CrewBattles.instance.AttackButton();
+                Engine.Run(2f);
+                CrewBattles.instance.crewList.items.Single().GetComponent<CrewItem>().JoinButton();
+                Crews.Yes();
+                Assert.Equal("Beta Band", mine.Off.Crew);
+                Assert.Equal("Alpha Pack", them.Def.Crew);
+                Assert.Equal(2, s.Server.state.Mail.Count(m => m.Type == "crew_battle" && (m.To == "frank" || m.To == "gina")));
+
+                CrewBattles.instance.AttackButton();
+                Engine.Run(2f);
+                ChooseCrewOpponent.instance.BattleButton();
+                Assert.True(SignIn.Until(() => SceneManager.GetActiveScene().name == "battle" && GamePlayer.instance));
+                Engine.Run(2f);
+                Assert.Equal(GamePlayer.gameModes.CREWOFFENSE, GamePlayer.instance.gameMode);
+                GamePlayer.instance.IWin();
+                Assert.True(SignIn.Until(() => mine.Off.Wins == 1));
+
+                s.Server.Clock = () => DateTime.UtcNow.AddHours(12.5);
+                gold = Player.instance.gold;
+                for (int i = 0; i < 10 && SceneManager.GetActiveScene().name == "battle"; i++)
+                {
+                    Engine.Run(3f);
+                    if (SignIn.Shown<LevelUpPopup>() && SignIn.Shown<LevelUpPopup>().gameObject.activeInHierarchy) SignIn.Shown<LevelUpPopup>().CloseDialog();
+                    else if (SignIn.Shown<RewardWindow>() && SignIn.Shown<RewardWindow>().gameObject.activeInHierarchy) SignIn.Shown<RewardWindow>().CloseDialog();
+                }
+                Assert.True(SignIn.Until(() => SceneManager.GetActiveScene().name == "crew" && CrewSceneManager.instance));
+                Assert.True(SignIn.Until(() => CrewRewardsChecker.instance.battleResults.gameObject.activeInHierarchy));
+                Assert.Contains("was <color=green>victorious</color>", CrewRewardsChecker.instance.battleResults.resultText.text);
+                Assert.Equal(1, mine.PrevOff.Result);
+                Assert.True(mine.Elo > 400);
+                gold = Player.instance.gold;
+                Crews.Click("BattleResults/Ok");
+                Assert.True(SignIn.Until(() => CrewRewardsChecker.instance.chestDialog.gameObject.activeInHierarchy));
+                Crews.Click("ChestPopup/Ok");
+                Engine.Run(2f);
+                Assert.True(Player.instance.gold > gold);
+                gold = Player.instance.gold;
             }
-            Assert.True(SignIn.Until(() => SceneManager.GetActiveScene().name == "crew" && CrewSceneManager.instance));
-            Assert.True(SignIn.Until(() => CrewRewardsChecker.instance.battleResults.gameObject.activeInHierarchy));
-            Assert.Contains("was <color=green>victorious</color>", CrewRewardsChecker.instance.battleResults.resultText.text);
-            Assert.Equal(1, mine.PrevOff.Result);
-            Assert.True(mine.Elo > 400);
-            gold = Player.instance.gold;
-            Crews.Click("BattleResults/Ok");
-            Assert.True(SignIn.Until(() => CrewRewardsChecker.instance.chestDialog.gameObject.activeInHierarchy));
-            Crews.Click("ChestPopup/Ok");
-            Engine.Run(2f);
-            Assert.True(Player.instance.gold > gold);
+            using (var s = new Session(prefsFile: files.Prefs, dataFile: files.Data))
+            {
+                s.Server.Clock = () => DateTime.UtcNow.AddHours(12.5);
+                Arena.LogIn("alice");           // the next entry: the result and its chest were given once
+                Crews.Enter();
+                Engine.Run(2f);
+                Assert.False(CrewRewardsChecker.instance.battleResults.gameObject.activeInHierarchy);
+                Assert.Equal(gold, (int)Player.instance.gold);
+            }
         }
     }
 
