@@ -31,6 +31,7 @@ public class AnimateExposure : MonoBehaviour
         if (tColor)
         {
             tColor.enabled = true;
+            this.enabled = true;
             timeElapsed = 0;
             curValue = valueStart;
             step = (valueEnd - valueStart) / time;
