@@ -82,11 +82,14 @@ public class AssetBundleManager : MonoBehaviour
 				yield return www;
 				if (www.error != null)
 				{
-					throw new Exception("WWW download had an error:" + www.error);
+					Debug.LogError("WWW download had an error:" + www.error);
 				}
-				AssetBundle bundle = www.assetBundle;
-				UnityEngine.Object.Instantiate(bundle.mainAsset);
-				bundle.Unload(false);
+				else
+				{
+					AssetBundle bundle = www.assetBundle;
+					UnityEngine.Object.Instantiate(bundle.mainAsset);
+					bundle.Unload(false);
+				}
 			}
 			i++;
 		}
