@@ -70,8 +70,8 @@ public class AutoBattler : MonoBehaviour
 
 	private void EloCalc(bool p1Winner)
 	{
-		float num = Mathf.Pow(10f, (float)((int)Player.instance.eloScore - (int)Player.opponentInstance.eloScore) / 400f);
-		float num2 = Mathf.Pow(10f, (float)((int)Player.opponentInstance.eloScore - (int)Player.instance.eloScore) / 400f);
+		float num = Mathf.Pow(10f, (float)((int)Player.instance.eloScore) / 400f);
+		float num2 = Mathf.Pow(10f, (float)((int)Player.opponentInstance.eloScore) / 400f);
 		float num3 = num / (num + num2);
 		float num4 = num2 / (num + num2);
 		MyUtils.Log(string.Concat(new object[]
