@@ -24,9 +24,9 @@ public class ButtonChat : MonoBehaviour {
                 GetComponent<ToggleButton>().startingState = true;
             }
 
-            // Toggle flips open, so open is false after this call until the saved value is
-            // restored by it.
+            // Toggle flips open, so open is cleared first and the call sets it back and saves it.
             if (open) {
+                open = false;
                 Toggle();
             }
         }
