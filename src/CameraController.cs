@@ -374,7 +374,7 @@ public class CameraController : MonoBehaviour {
             }
 
             // tap to select
-            else
+            else if (onlyTouch.phase == TouchPhase.Began)
             {
                 Vector3 mpos = Input.GetTouch(0).position;
                 // The touch path casts from Camera.main and checks no CanSelect or UI blocking,

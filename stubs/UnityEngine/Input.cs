@@ -59,8 +59,8 @@ namespace UnityEngine
         public TouchPhase phase { get; set; }
     }
 
-    // Moved keeps Unity's number, so a blank touch has not moved.
-    public enum TouchPhase { Moved = 1 }
+    // Began and Moved keep Unity's numbers.
+    public enum TouchPhase { Began = 0, Moved = 1 }
 
     public class Event
     {
