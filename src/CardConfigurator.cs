@@ -261,8 +261,8 @@ public class CardConfigurator : MonoBehaviour
 		stagingTopDisplayGroup.SetActive(false);
 		stagingBottomDisplayGroup.SetActive(false);
 		cardBackGroup.SetActive(false);
-		stagingTopTargetsText.gameObject.SetActive(false);
-		stagingBottomTargetsText.gameObject.SetActive(false);
+		stagingTopTargetsText.gameObject.SetActive(displayMode == displayModes.STAGING_BOTTOM && showNeedsTargetsText != string.Empty);
+		stagingBottomTargetsText.gameObject.SetActive(displayMode == displayModes.STAGING_TOP && showNeedsTargetsText != string.Empty);
 		bool isSpell = data.cardType == CardData.cardTypes.SPELL;
 
 		if(isSpell)
@@ -523,7 +523,10 @@ public class CardConfigurator : MonoBehaviour
 	{
 		yield return new WaitForSeconds(shinyAnimFrequency);
 		animate1.Play();
-		animate2.Play();
+		if (animate2)
+		{
+			animate2.Play();
+		}
 		StartCoroutine(TriggerShiny());
 	}
 
