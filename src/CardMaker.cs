@@ -135,14 +135,12 @@ public class CardMaker : MonoBehaviour
 		// LoadObjects runs again after loading, so the lists reflect the current asset folders.
 		LoadObjects();
 
-		// The first slot is overwritten with the loaded card's image and selected when that image
-		// is set. If the card has no image, every slot is nulled.
+		// The slot holding the loaded card's image is selected when that image is set.
 		for (int i = 0; i < units.Count; i++)
 		{
 			Sprite u = card.cardData.unitImage;
-			units[i] = u;
 
-			if (u)
+			if (u && units[i] == u)
 			{
 				selectedUnitIndex = i;
 				break;
