@@ -33,6 +33,7 @@ public class CardOpenDialog : MonoBehaviour {
     public float centerOneCardFudge = 50f;
     public float dialogMinWidth = 500f;
     private Vector2 startingItemsRectPos;
+    private bool startingPosRecorded = false;
     private bool missionMode = false;
     
     /// <summary>
@@ -41,7 +42,10 @@ public class CardOpenDialog : MonoBehaviour {
     /// </summary>
     public void Show() {
         myRect = (RectTransform) transform;
-        startingItemsRectPos = ((RectTransform) itemList.transform).anchoredPosition;
+        if (!startingPosRecorded) {
+            startingItemsRectPos = ((RectTransform) itemList.transform).anchoredPosition;
+            startingPosRecorded = true;
+        }
         
         instance = this;
         // Mission and home scenes use a single close button; elsewhere OK and View Army appear,
@@ -188,7 +192,7 @@ public class CardOpenDialog : MonoBehaviour {
                 
         if (itemCount == 1) {
             titleText.text = "You have gained the following card:";
-            Vector2 fudgePos = itemsRect.anchoredPosition;
+            Vector2 fudgePos = startingItemsRectPos;
             fudgePos.x += centerOneCardFudge;
             itemsRect.anchoredPosition = fudgePos;
         } else {
