@@ -181,7 +181,7 @@ public class Challenge : MonoBehaviour
 	public void							AdvanceLevel()
 	{
 		// Achievement names are indexed by the tier just reached, only when one exists.
-		if (mobileAchievementNames.Length > currentLevel) { AndroidManager.instance.AchievementClaimed(mobileAchievementNames[currentLevel]); }
+		if (currentLevel > 0 && mobileAchievementNames.Length >= currentLevel) { AndroidManager.instance.AchievementClaimed(mobileAchievementNames[currentLevel - 1]); }
 		if (currentLevel < rewardLevels.Length)
 		{
 			challengeAwarded = false;
