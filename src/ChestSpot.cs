@@ -62,6 +62,7 @@ public class ChestSpot : MonoBehaviour
 
         unlockSpotParticle.gameObject.SetActive(false);
         StopAllCoroutines();
+        readyToOpen = false;
 
         if (chest)
         {

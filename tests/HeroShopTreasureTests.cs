@@ -350,6 +350,13 @@ public class HeroShopTreasureTests
             Assert.True(Player.instance.gold > gold);
             chests.openChestPopup.CloseDialog();
 
+            // A chest dealt into the slot just opened waits for its own unlock
+            Player.instance.currentChests[1] = Factory.GetChest("Gold");
+            Player.instance.chestUnlockTimes[1] = new DateTime(1, 1, 1);
+            chests.Refresh();
+            chests.spots[1].OpenButton();
+            Assert.NotNull(Player.instance.currentChests[1]);
+
             // T2: an idle chest (as the dev tool deals them) starts unlocking
             Player.instance.currentChests[2] = Factory.GetChest("Gold");
             Player.instance.chestUnlockTimes[2] = new DateTime(1, 1, 1);
