@@ -49,6 +49,7 @@ public class ColiseumManager : MonoBehaviour
     public bool coliseumMissionsLoaded;
 
     List<int> lastPicks;
+    Coroutine timerRoutine;
 
     void Awake()
     {
@@ -87,7 +88,7 @@ public class ColiseumManager : MonoBehaviour
             }
             else
             {
-                StartCoroutine(CheckTimeElapsed(0));
+                timerRoutine = StartCoroutine(CheckTimeElapsed(0));
             }
         }
     }
@@ -128,7 +129,7 @@ public class ColiseumManager : MonoBehaviour
         Player.instance.coliseumWins = 0;
         // New runs always go to the server; only a resumed run tries the cache.
         FetchMissions(true); // get new missions for new run
-        StartCoroutine(CheckTimeElapsed(0));
+        timerRoutine = StartCoroutine(CheckTimeElapsed(0));
     }
    
     //--------------
@@ -211,12 +212,13 @@ public class ColiseumManager : MonoBehaviour
         {
             rewardAvailable = true;
             coliseumInProgress = false;
+            timerRoutine = null;
             ShowRewards();
         }
         else
         {
             // Polls once a second until the time runs out.
-            StartCoroutine(CheckTimeElapsed(1));
+            timerRoutine = StartCoroutine(CheckTimeElapsed(1));
         }
     }
 
@@ -275,6 +277,12 @@ public class ColiseumManager : MonoBehaviour
     public void ShowRewards()
     {
         MyUtils.Log("Showing coliseum rewards");
+
+        if (timerRoutine != null)
+        {
+            StopCoroutine(timerRoutine);
+            timerRoutine = null;
+        }
 
         int gemReward = 0;
 
