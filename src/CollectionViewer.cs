@@ -354,6 +354,7 @@ public class CollectionViewer : MonoBehaviour
             cloneCard = cardLibrary[cardName];
             cloneCard.gameObject.SetActive(true);
             cloneCard.GetComponent<CanvasGroup>().alpha = 1;
+            cloneCard.cardConfigurator.disableMask.gameObject.SetActive(false);
             cardObjects.Add(cardName, cloneCard.gameObject);
         }
         else
@@ -610,6 +611,7 @@ public class CollectionViewer : MonoBehaviour
                             // A card that gains a copy is no longer dimmed.
                             cg.alpha = 1;
                         }
+                        card.cardConfigurator.disableMask.gameObject.SetActive(false);
 
                         CardSpot spot = card.currentCardSpot;
                         if (spot)
@@ -672,9 +674,9 @@ public class CollectionViewer : MonoBehaviour
 
     public void SelectColor(int colorID)
     {
-        // Choosing the faction that is already selected does nothing, which avoids a needless
-        // rebuild.
-        if (colorID == (int)selectedColor)
+        // Choosing the faction that is already selected and shown alone does nothing, which
+        // avoids a needless rebuild.
+        if (colorID == (int)selectedColor && colorFilters[colorID] && colorFilters.Count(f => f) == 1)
             return;
         selectedColor = (CardData.cardColors)colorID;
 

@@ -276,6 +276,8 @@ public class DeckTests
                 Assert.Equal("Reef Spearman", FirstShown());
                 CollectionViewer.instance.ToggleFilter((int)CardData.cardColors.ATLANTEAN);
                 Assert.Equal("Grove Warden", FirstShown());
+                CollectionViewer.instance.SelectColor((int)CardData.cardColors.ATLANTEAN);
+                Assert.Equal("Atlantean Cards", CollectionViewer.instance.filterText.text);
                 CollectionViewer.instance.SelectColor((int)CardData.cardColors.DARK_ELF);
                 Assert.True(CollectionViewer.instance.noCardsMask.activeSelf);
                 Assert.Equal("You do not have any Dark Elf cards", CollectionViewer.instance.noCardsMask.GetComponentInChildren<TMPro.TextMeshProUGUI>().text);
