@@ -545,7 +545,9 @@ public class Deck : MonoBehaviour
 	
 	public void RestoreFromPrefs()
 	{
+		string				savedName	= deckName;
 		Clear();
+		deckName			= savedName;
 		
 		string				tag		= "D_" + Player.instance.playerName + "_" + deckName;
 		
