@@ -30,7 +30,7 @@ public class DeckItem : MonoBehaviour {
 	
 	public int runningCount = 0;
 	
-	void Start () {
+	void Awake () {
 		fgImagePos = portrait.rectTransform.anchoredPosition;
 	}
 
@@ -66,7 +66,7 @@ public class DeckItem : MonoBehaviour {
 		attack.text = cardData.attack.ToString ();
 		defense.text = cardData.defense.ToString ();
 
-		// The offset is added to the position saved in Start, not the current one, so calling
+		// The offset is added to the position saved in Awake, not the current one, so calling
 		// Configure again does not shift the portrait further.
 		Vector2 newImagePos = fgImagePos + cardData.armyViewOffset;
 		portrait.rectTransform.anchoredPosition = newImagePos;
@@ -116,7 +116,7 @@ public class DeckItem : MonoBehaviour {
 	} // end OnDrag
 	
 	public void OnDragEnd (PointerEventData data) {
-		GetComponentInParent<ScrollRect> ().SendMessage ("OnDragEnd", data);
+		GetComponentInParent<ScrollRect> ().SendMessage ("OnEndDrag", data);
 	} // end OnDragEnd
 
 } // end class
