@@ -100,10 +100,9 @@ public class DeckViewer : MonoBehaviour {
 		for (int i = 0; i < deck.cards.Count; i++) {
 			if ( CanAddCard() ){
 				totalCardCount += 1;
-				// The key is checked by cardName but added by name; a card whose two names differ
-				// makes Add throw on its second copy.
-				if (cardDictionary.ContainsKey ( deck.cards [i].cardName ) ) {
-					cardDictionary [deck.cards [i].cardName] += 1;
+				// Cards are keyed by name, both when checked and when added.
+				if (cardDictionary.ContainsKey ( deck.cards [i].name ) ) {
+					cardDictionary [deck.cards [i].name] += 1;
 				} else {
 					cardDictionary.Add (deck.cards[i].name, 1);
 				}
