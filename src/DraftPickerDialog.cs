@@ -154,6 +154,7 @@ public class DraftPickerDialog : MonoBehaviour
 
         // The tourney rule moves this pick's rarity toward maxRarity. For example, with a pick of
         // RARE and maxRarity UNCOMMON, MAX_RARITY gives UNCOMMON and MIN_RARITY keeps RARE.
+        if ( myData )
         switch ( myData.rarityType)
         {
             case TourneyData.rarityTypes.MAX_RARITY:
@@ -409,6 +410,7 @@ public class DraftPickerDialog : MonoBehaviour
         {
             bool addIt = true;
 
+            if ( myData )
             switch( myData.type)
             {
                 case TourneyData.types.MONO_FACTION:
@@ -539,8 +541,8 @@ public class DraftPickerDialog : MonoBehaviour
             StartCoroutine(AddCard(playDeck.cards[i],0f));
         }
 
-        // Compares against a fixed 25 rather than numCardPicks.
-        if ( curCardPick < 25 )
+        // Compares against numCardPicks.
+        if ( curCardPick < numCardPicks )
         {
             DrawNextCards();
         }
