@@ -54,8 +54,8 @@ public class EloRewards : MonoBehaviour
 				return i+1;
 		}
 
-		// XP at or above the last threshold returns Count-1, not Count.
-		return xpValues.Count-1;
+		// XP at or above the last threshold returns the top level, Count+1.
+		return xpValues.Count+1;
 	}
 
 	public int GetXP( int level )
