@@ -24,6 +24,7 @@ public class EnableDisableWithMe : MonoBehaviour {
 			
 			CanvasGroup canvasGroup = objectToControl.GetComponent<CanvasGroup>();
 			
+			canvasGroup.DOKill();
 			canvasGroup.alpha = startAlpha;
 			
 			canvasGroup.DOFade(endAlpha, fadeTime);
