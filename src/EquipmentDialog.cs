@@ -281,11 +281,18 @@ public class EquipmentDialog : MonoBehaviour
 		// if the player was using this, need to clear it
 		if (selectedChooser.isEquipped) {
 			var myDeck = selectedChooser.equippedByDeck;
+			var isLiveDeck = selectedChooser.deckID == Player.instance.selectedDeck;
 			// If the item isn't in slot 1 it is assumed to be in slot 2.
-			if (myDeck.eq1 == selectedChooser.equipment)
+			if (myDeck.eq1 == selectedChooser.equipment) {
 				myDeck.eq1 = null;
-			else
+				if (isLiveDeck)
+					Player.instance.deck.eq1 = null;
+			}
+			else {
 				myDeck.eq2 = null;
+				if (isLiveDeck)
+					Player.instance.deck.eq2 = null;
+			}
 		}
 
 		// clear it from the manager

@@ -358,6 +358,18 @@ public class DeckTests
             Assert.Equal("Remove", dialog.equipButton.buttonText.text);
             dialog.EquipButton();
             Assert.Null(Player.instance.deckSlots[1].eq1);
+
+            dialog.Show(1);
+            pick("Iron Helm");
+            dialog.EquipButton();
+            dialog.Show(1);
+            pick("Iron Helm");
+            dialog.SellButton();
+            SignIn.Shown<ConfirmationDialog>().ConfirmYes();
+            dialog.CancelButton();
+            Click("Reef Spearman");
+            Assert.Null(Player.instance.deck.eq1);
+            Assert.Null(Player.instance.deckSlots[1].eq1);
         }
     }
 }
