@@ -97,7 +97,7 @@ public class EquipmentManager : MonoBehaviour
 
 
     /// <summary>
-    /// Returns the cached definition, not the instantiated copy.
+    /// Returns a new instantiated copy of the cached definition.
     /// </summary>
     public EquipmentData Make(string equipmentName)
     {
@@ -105,7 +105,7 @@ public class EquipmentManager : MonoBehaviour
         if (data)
         {
             var newEquipment = Instantiate(data);
-            return data;
+            return newEquipment;
         }
         return null;
     }
