@@ -73,8 +73,8 @@ public class HeroManager : MonoBehaviour
         {
             HeroData hero = heroList[i];
             string debugName = Player.instance.playerName + "_H_" + hero.heroName;
-            // Checks the bare prefix key, while SaveLocalData writes only the _Name and _XP keys.
-            if (PlayerPrefs.HasKey(debugName))
+            // Checks the _Name key, which SaveLocalData writes along with the _XP key.
+            if (PlayerPrefs.HasKey(debugName + "_Name"))
             {
                 // hero has been unlocked
                 int xp = PlayerPrefs.GetInt(debugName + "_XP");
