@@ -84,11 +84,11 @@ public class HomeSceneManager : MonoBehaviour
         {
             char thisChar = msgToDisplay[i];
             // Drops a lone backslash; before 'n' the backslash is kept. A backslash as the last
-            // character reads past the end and throws.
+            // character is dropped.
             if (thisChar == '\\')
             {
                 // is it escaped char?
-                if (msgToDisplay[i + 1] == 'n')
+                if (i + 1 < msgToDisplay.Length && msgToDisplay[i + 1] == 'n')
                 {
                     parsed += thisChar;
                 }

@@ -74,10 +74,15 @@ public class HomeTests
             }
 
             // Past 49 h the streak starts again at day 0: 100 gold, saved.
-            using (var s = Again(f, "alice", f.Prefs, server => SaveOf(server, "alice")["lastDailyBonusTime"] = HoursAgo(60)))
+            using (var s = Again(f, "alice", f.Prefs, server =>
+            {
+                SaveOf(server, "alice")["lastDailyBonusTime"] = HoursAgo(60);
+                server.state.Config.Motd = "Servers restart at noon\\";
+            }))
             {
                 int gold = Player.instance.gold;
-                ClosePopup();   // the message of the day again
+                Assert.Equal("Servers restart at noon", Popup());   // a backslash at the end is dropped
+                ClosePopup();
                 Engine.Run(3f);
                 Assert.Equal(0, (int)Player.instance.dailyBonusDays);
                 Assert.Equal(gold + 100, (int)Player.instance.gold);
