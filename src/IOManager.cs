@@ -23,7 +23,7 @@ public class IOManager : MonoBehaviour {
 			break;
 			
 			case RuntimePlatform.Android:
-			path = Application.dataPath.Substring(0, Application.dataPath.Length - 5);
+			path = Application.persistentDataPath;
 			break;
 			
 			case RuntimePlatform.WindowsPlayer:

@@ -24,6 +24,7 @@ namespace UnityEngine
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.WindowsPlayer;
         public static int targetFrameRate { get; set; } = -1;
         public static string dataPath { get { return Path.Combine(Directory.GetCurrentDirectory(), "Data"); } }
+        public static string persistentDataPath { get { return Path.Combine(Directory.GetCurrentDirectory(), "Persistent"); } }
 
         public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
 
