@@ -50,7 +50,7 @@ public class InstantiateObject : MonoBehaviour {
 
 	void OnDestroy(){
 
-		if(obj){
+		if(destroyWithMe && obj){
 
 			Destroy(obj);
 		}
@@ -62,7 +62,7 @@ public class InstantiateObject : MonoBehaviour {
 		if(destroyWhenDisabled && obj){
 
 			Destroy(obj);
-		}else if(obj){
+		}else if(hideWithMe && obj){
 			obj.SetActive(false);
 		}
 	}
