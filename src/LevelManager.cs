@@ -177,7 +177,7 @@ public class LevelManager : MonoBehaviour {
 	
 	void OnApplicationFocus(bool focus) {
 		if (@global.gameMode == @global.gameModes.ANDROID || @global.gameMode == @global.gameModes.IOS) {
-			OnApplicationPause(focus);
+			OnApplicationPause(!focus);
 		}
 	}
 
@@ -186,12 +186,13 @@ public class LevelManager : MonoBehaviour {
 	void OnApplicationPause(bool pause) {
 		
 		if (pause) {
-			pauseTime = Time.time;
+			pauseTime = Time.realtimeSinceStartup;
 		} else {
-			// A zero pauseTime means no pause was ever recorded, so there is no idle time to
-			// measure.
+			// A zero pauseTime means no pause is waiting to be measured, so there is no idle time to
+			// measure; it is cleared once measured, as the focus message reports the same return.
 			if (pauseTime != 0) {
-				float idleTime = Time.time - pauseTime;
+				float idleTime = Time.realtimeSinceStartup - pauseTime;
+				pauseTime = 0;
 				// After more than 3600 s away, the game restarts at splash, which forces a fresh
 				// login.
 				if (idleTime > 3600) { //one hour
