@@ -275,7 +275,9 @@ public class LoginManager : MonoBehaviour {
 		MyUtils.Log ("New user failed - errormsg = " + errorMsg);
 		loginMessage.transform.parent.gameObject.SetActive (true);
 		loginMessage.text = "<color=red>Error: " + errorMsg.Trim(new char[]{'"'});	
-		loginPanel.interactable = false;		
+		loginPanel.interactable = true;
+		loginPanel.DOComplete();
+		loginPanel.DOFade(1f, 0.4f);
 	}
 
 	public void NewUserSucceeded() {
