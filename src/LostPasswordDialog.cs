@@ -17,6 +17,8 @@ public class LostPasswordDialog : MonoBehaviour
     
     public modes mode = modes.GET_EMAIL;
 
+    private modes waitingFrom = modes.GET_EMAIL;
+
 	public TextMeshProUGUI message;
     public TextMeshProUGUI inputTitle;
     public TextMeshProUGUI errorText;
@@ -64,6 +66,7 @@ public class LostPasswordDialog : MonoBehaviour
         {
 
             case modes.GET_EMAIL:
+                waitingFrom = mode;
                 loginMenu.instance.sendRecoveryCodeFunct(input.text);
                 // WAIT makes further OK presses do nothing until the server reply calls CodeSent,
                 // PlayerNotFound, CodeIncorrect or OtherError, which set the next mode.
@@ -72,6 +75,7 @@ public class LostPasswordDialog : MonoBehaviour
 
             case modes.GET_CODE:
                 message.text = "Verifying recovery code...";
+                waitingFrom = mode;
                 StartCoroutine(loginMenu.instance.VerifyRecoveryCode(input.text));
                 mode = modes.WAIT;
                 break;
@@ -134,5 +138,7 @@ public class LostPasswordDialog : MonoBehaviour
     public void OtherError(string error)
     {
         errorText.text = error;
+        if (mode == modes.WAIT)
+            mode = waitingFrom;
     }
 }
