@@ -12,6 +12,7 @@ public class MailManager : MonoBehaviour {
     public int pollSeconds = 60;
 
     List<Mail> mailToOpen;
+    Coroutine pollRoutine;
 
     void Awake() {
         instance = this;
@@ -21,7 +22,7 @@ public class MailManager : MonoBehaviour {
         mailToOpen = new List<Mail>();
         // The first check is immediate. After that the coroutine reschedules itself: every 5 s
         // until serviceStarted, then every pollSeconds.
-        StartCoroutine(PollMail(0));
+        pollRoutine = StartCoroutine(PollMail(0));
         // Setup counts as finished as soon as polling is scheduled. It does not wait for the first
         // mail result.
         Persistent.instance.LoadStepFinished();
@@ -32,9 +33,9 @@ public class MailManager : MonoBehaviour {
         yield return new WaitForSeconds(delay);
         ServerManager.instance.CheckMail();
         if (serviceStarted) {
-            StartCoroutine(PollMail(pollSeconds));
+            pollRoutine = StartCoroutine(PollMail(pollSeconds));
         } else {
-            StartCoroutine(PollMail(5));
+            pollRoutine = StartCoroutine(PollMail(5));
         }
     }
 
@@ -48,7 +49,15 @@ public class MailManager : MonoBehaviour {
     }
 
     public void Stop() {
-        StopCoroutine(PollMail(0));
+        if (pollRoutine != null) StopCoroutine(pollRoutine);
+        pollRoutine = null;
+    }
+
+    /// <summary>
+    /// Starts again the polling that Stop ended, for a later sign-in.
+    /// </summary>
+    public void Resume() {
+        if (pollRoutine == null) pollRoutine = StartCoroutine(PollMail(0));
     }
 
     public void DeleteMails(string mailType) {

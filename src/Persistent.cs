@@ -52,6 +52,7 @@ public class Persistent : MonoBehaviour
     {
         if (loaded)
         {
+            MailManager.instance.Resume();
             LoginManager.instance.AssetsLoaded();
             return;
         }
