@@ -78,6 +78,11 @@ public class MessagesPanel : MonoBehaviour
     public void Show()
     {
         GetComponent<PanelHideShow>().ShowAll();
+        if (isActiveAndEnabled && (mode == Modes.GLOBAL || CrewSceneManager.instance.inCrew))
+        {
+            StopAllCoroutines();
+            StartCoroutine(PollMessages());
+        }
         if (CameraController.instance)
         {
             CameraController.instance.controlsEnabled = false;
@@ -138,6 +143,10 @@ public class MessagesPanel : MonoBehaviour
         }
         else
         {
+            if (!initialized)
+            {
+                ServerManager.instance.GetMessages(1, room);
+            }
             StopCoroutine(PollMessages());
             StartCoroutine(PollMessages());
 
@@ -283,6 +292,11 @@ public class MessagesPanel : MonoBehaviour
 
     public void MessagePostFailed(string errorMessage)
     {
+        if (postMessages != null && postMessages.Count > 0)
+        {
+            Destroy(postMessages[0].gameObject);
+            postMessages.RemoveAt(0);
+        }
         errorText.text = errorMessage;
         MyUtils.FadeText(errorText, 0.5f, 2f);
     }
@@ -308,7 +322,7 @@ public class MessagesPanel : MonoBehaviour
     public void Close()
     {
         GetComponent<PanelHideShow>().HideAll();
-        StopCoroutine(PollMessages());
+        StopAllCoroutines();
 
         HotkeyManager.instance.Enable();
 
