@@ -34,6 +34,7 @@ public class MissionPin : MonoBehaviour
 	public TMPro.TextMeshPro progressText;
 	public LineRenderer mapLinePrefab;
 	LineRenderer mapLine;
+	Transform mapLineTarget;
 	MissionGroup precursorGroup;
 	public Transform shipLocation;
 	Color defaultDiscColor;
@@ -67,11 +68,11 @@ public class MissionPin : MonoBehaviour
 
 	public void Update ()
 	{
-		// Re-set every frame so the line follows both pins if either moves; relies on
-		// precursorGroup still pointing at the group whose pin the line was built for.
+		// Re-set every frame so the line follows both pins if either moves; uses the pin the
+		// line was built for.
 		if (mapLine) {
 			mapLine.SetPosition (0, transform.position);
-			mapLine.SetPosition (1, precursorGroup.missionPin.transform.position);
+			mapLine.SetPosition (1, mapLineTarget.position);
 		}
 	}
 
@@ -88,10 +89,11 @@ public class MissionPin : MonoBehaviour
 				// Only the last precursor looked up stays in precursorGroup, and the line is
 				// created once, so it points at the first precursor that has a pin.
 				precursorGroup = MissionManager.instance.GetGroup (precursors [i].missionGroupPrefab.groupName);
-				if (missionGroup) {
+				if (precursorGroup) {
 					if (mapLine == null && MissionSceneManager.instance.showMapLines && precursorGroup && precursorGroup.missionPin) {
 						mapLine = Instantiate (mapLinePrefab);
 						mapLine.transform.SetParent (transform);
+						mapLineTarget = precursorGroup.missionPin.transform;
 
 						mapLine.SetPosition (0, transform.position);
 						mapLine.SetPosition (1, precursorGroup.missionPin.transform.position);
