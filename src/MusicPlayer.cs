@@ -126,7 +126,7 @@ public class MusicPlayer : MonoBehaviour
         StopAllCoroutines();
         float fadeAmount = 10f;
         float delay = time / fadeAmount;
-        float amount = audioSource.volume / (time * fadeAmount);
+        float amount = audioSource.volume / fadeAmount;
         StartCoroutine(FadeStep(delay, amount));
         
     }
