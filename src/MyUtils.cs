@@ -232,8 +232,10 @@ public class MyUtils : MonoBehaviour
     // the purpose is to set up the "new" parts to inherit the "old" parts locations and subparents
     public static void SwapChildren(GameObject g1, GameObject g2)
     {
-        Transform[] g1Trans = g1.GetComponentsInChildren<Transform>();
-        Transform[] g2Trans = g2.GetComponentsInChildren<Transform>();
+        Transform[] g1Trans = new Transform[g1.transform.childCount];
+        for (int i = 0; i < g1Trans.Length; i++) g1Trans[i] = g1.transform.GetChild(i);
+        Transform[] g2Trans = new Transform[g2.transform.childCount];
+        for (int i = 0; i < g2Trans.Length; i++) g2Trans[i] = g2.transform.GetChild(i);
 
         foreach (Transform t in g1Trans)
         {
