@@ -75,6 +75,7 @@ public class NavigationPrompt : MonoBehaviour
 		case "shop":
 			guider = Instantiate (shopGuiderPrefab);
 			guider.shopMode = ShopGuider.shopModes.GEMS;
+			LevelManager.instance.LoadLevelFade ("shop");
 			break;
 		case "saveAndQuit":
 			ServerManager.instance.LogoutThenQuit ();
