@@ -99,9 +99,9 @@ public class NotifyPopup : MonoBehaviour
             popup.transform.SetParent(GameCanvas.instance.transform, false);
         }
 
-        // This activates the prefab asset rather than the live copy, so the copy's own active
-        // state is not changed here.
-        popupPrefab.gameObject.SetActive(true);
+        // This activates the live copy, so a copy that was hidden and deactivated earlier is
+        // shown again.
+        popup.gameObject.SetActive(true);
         popup.Show(string.Empty, text, string.Empty, true, objToMessage, message);
     }
     
@@ -116,7 +116,7 @@ public class NotifyPopup : MonoBehaviour
             navigateDialog.transform.SetParent(GameCanvas.instance.transform, false);
         }
 
-        navigateDialogPrefab.gameObject.SetActive(true);
+        navigateDialog.gameObject.SetActive(true);
         navigateDialog.message = message;
         navigateDialog.header = header;
         // Configure runs after header and message are set so it can use them; navigateTo is
@@ -176,7 +176,7 @@ public class NotifyPopup : MonoBehaviour
             popup.transform.SetParent(GameCanvas.instance.transform, false);
         }
         
-        popupPrefab.gameObject.SetActive(true);
+        popup.gameObject.SetActive(true);
         popup.Show("Client Updated", "Game client has been updated. Your progress has been saved, please refresh this page to update.", string.Empty, false, null, string.Empty);
     }
     
