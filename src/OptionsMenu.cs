@@ -227,15 +227,15 @@ public class OptionsMenu : MonoBehaviour {
 	}
 
 	public void AdjustResolution(){
-		// Unlike Show, WebGL is not excluded here. There the resolutions array may be unset.
-		if(Application.platform != RuntimePlatform.IPhonePlayer && Application.platform != RuntimePlatform.Android){
+		// As in Show, WebGL is excluded here. There the resolutions array stays unset.
+		if(Application.platform != RuntimePlatform.IPhonePlayer && Application.platform != RuntimePlatform.Android && Application.platform != RuntimePlatform.WebGLPlayer){
 			int currentValue = (int)ResolutionSlider.value;
 			ResSliderText.text = "Resolution:" + resolutions[currentValue].width + "x" + resolutions[currentValue].height;
 		}
 	}
 	
 	public void ApplyResolution(){
-		if(Application.platform != RuntimePlatform.IPhonePlayer && Application.platform != RuntimePlatform.Android){
+		if(Application.platform != RuntimePlatform.IPhonePlayer && Application.platform != RuntimePlatform.Android && Application.platform != RuntimePlatform.WebGLPlayer){
 			int currentValue = (int)ResolutionSlider.value;
 			Screen.SetResolution(resolutions[currentValue].width, resolutions[currentValue].height, Screen.fullScreen);
 		}

@@ -37,6 +37,10 @@ public class PlatformSignInTests
                 KongInventoryCheck.instance.CheckInventory();
                 Assert.True(SignIn.Until(() => KongInventoryCheck.instance.gemDialog.gameObject.activeSelf));
                 Assert.Equal(gems + 80, (int)Player.instance.gems);
+
+                OptionsMenu menu = SignIn.Options();        // the web build lists no resolutions
+                menu.AdjustResolution();
+                menu.ApplyResolution();
             }
         }
     }
