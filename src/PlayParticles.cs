@@ -16,7 +16,7 @@ public class PlayParticles : MonoBehaviour
 
     void Start()
     {
-        if(particles == null)
+        if(particles == null || particles.Length == 0)
         {
             // Falls back to the systems on this object.
             particles = GetComponents<ParticleSystem>();
@@ -38,7 +38,7 @@ public class PlayParticles : MonoBehaviour
         {
             if(destroyWhenFinished)
             {
-                Destroy(gameObject, lifetime + startDelay);
+                StartCoroutine(DelayedDestroy());
             }
             else
             {
@@ -68,6 +68,13 @@ public class PlayParticles : MonoBehaviour
                 asp.Play();
             }
         }
+    }
+
+    IEnumerator DelayedDestroy()
+    {
+        yield return new WaitForSeconds(lifetime + startDelay);
+
+        Destroy(gameObject);
     }
 
     IEnumerator DelayedStop()
