@@ -162,6 +162,7 @@ public class Player : MonoBehaviour
     public int energy = 10;
     public int maxEnergy = 10;
     float lastEnergyTick;
+    Coroutine energyTickRoutine;
     public int energyUpdateSeconds = 15;
     public DateTime energyTickDateTime;
     public DateTime lastSaveTime;
@@ -471,7 +472,7 @@ public class Player : MonoBehaviour
         }
 
         // Reschedules itself, so one started chain keeps ticking every energyUpdateSeconds.
-        StartCoroutine(EnergyTick(energyUpdateSeconds));
+        energyTickRoutine = StartCoroutine(EnergyTick(energyUpdateSeconds));
     }
 
     public int EnergyNumSecondsRemaining()
@@ -719,8 +720,11 @@ public class Player : MonoBehaviour
         //find the left over time that the last energy bar has progressed
         //this is a hack to avoid floating point type mismatch issues
         float leftOverSeconds = (float)(diffDouble - (newEnergy * energyUpdateSeconds));
-        StopCoroutine("EnergyTick");
-        StartCoroutine(EnergyTick(leftOverSeconds));
+        if (energyTickRoutine != null)
+        {
+            StopCoroutine(energyTickRoutine);
+        }
+        energyTickRoutine = StartCoroutine(EnergyTick(leftOverSeconds));
         MyUtils.Log("last energy tick time = " + energyTickDateTime + " seconds elapsed = " + diffDouble + " energy gain = " + newEnergy + " remainder secs = " + leftOverSeconds);
     }
 
@@ -761,7 +765,11 @@ public class Player : MonoBehaviour
         coliseumStartTime = new DateTime(1970, 1, 1);
 
         
-        StartCoroutine(EnergyTick(energyUpdateSeconds));
+        if (energyTickRoutine != null)
+        {
+            StopCoroutine(energyTickRoutine);
+        }
+        energyTickRoutine = StartCoroutine(EnergyTick(energyUpdateSeconds));
         collection.NewPlayer();
         GlobalSetup.instance.weatherType = MissionWeather.weatherTypes.CLEAR;
         instance.lastDailyBonusTime = SystemTime.Now;

@@ -192,6 +192,10 @@ public class MissionTests
             refresh.RefreshGems();
             Assert.True(refresh.outOfGemsDialog.activeSelf);
             Assert.Equal(0, Player.instance.energy);
+            // a saved tick counted on, as a sign-in does: one tick an interval, not one per chain
+            Player.instance.CalcEnergyGain(SystemTime.Now.ToBinary().ToString());
+            Engine.Run(Player.instance.energyUpdateSeconds * 4 - 1);
+            Assert.Equal(4, Player.instance.energy);
 
             MissionDetail.instance.ShowArmyButton();
             Assert.True(SignIn.Until(() => SceneManager.GetActiveScene().name == "deck" && DeckViewer.instance));
