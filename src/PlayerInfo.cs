@@ -64,8 +64,8 @@ public class PlayerInfo : MonoBehaviour {
 		} else {
 			heroLevel.text = string.Empty;
 		}
-		// Reached even when selectedHero is missing, unlike the level check just above.
-		string newSpecials = myPlayer.selectedHero.specialsText;
+		// Reached even when selectedHero is missing; then there are no specials.
+		string newSpecials = myPlayer.selectedHero ? myPlayer.selectedHero.specialsText : string.Empty;
 		if(newSpecials == string.Empty){
 			specialBackground.SetActive(false);
 		} else {
@@ -104,7 +104,9 @@ public class PlayerInfo : MonoBehaviour {
 		healthSlider.value = myPlayer.health;
 		healthText.text = myPlayer.health.ToString();
 		
-		specialsTooltip.tooltipText = myPlayer.selectedHero.AbilitySpecialsText(0);
+		if(myPlayer.selectedHero){
+			specialsTooltip.tooltipText = myPlayer.selectedHero.AbilitySpecialsText(0);
+		}
 		lastCardCount = myPlayer.deck.playCards.Count;
 		deckCount.text = lastCardCount.ToString();
 		
