@@ -120,13 +120,13 @@ public class RandomDeckMaker : MonoBehaviour
                 md.cards.Add(cd);
                 int count = Random.Range(minFrac, maxFrac);
 
-                // spellCount is never increased, so this only caps a single count at armySize and
-                // does not limit the deck's total.
+                // spellCount holds the running total, so this keeps the deck's total within armySize.
                 if (spellCount + count > armySize)
                 {
                     count = armySize - spellCount;
                 }
                 md.cardCounts[c] = count;
+                spellCount += count;
             }
 
             string path = "Assets/Resources/Decks/deck" + counter + ".prefab";
