@@ -12,7 +12,7 @@ public class RandomStartPosition : MonoBehaviour
         Vector3 newLocation = Vector3.zero;
 
         // local to a position
-        newLocation = transform.localPosition + (Random.insideUnitSphere * locationRadius);
+        newLocation = transform.position + (Random.insideUnitSphere * locationRadius);
 
         // Flattens onto the z = 0 plane instead of keeping the original z.
         if (moveOnPlane)
