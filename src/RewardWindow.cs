@@ -123,8 +123,7 @@ public class RewardWindow : MonoBehaviour {
         int bonusGold = SpecialPurchaseManager.CalcBonusGold (mission.goldReward) +
             (int)(mission.goldReward * (float)Player.instance.crewGoldBonus) +
             Player.instance.GetVideoGoldBonus (mission.goldReward);
-        if (fixedGoldAmount)
-            rewardAmount = baseGold + bonusGold;
+        rewardAmount = baseGold + bonusGold;
 
         // Gold is added once per call, so calling DoReward again adds it again.
         Player.instance.gold += rewardAmount;
