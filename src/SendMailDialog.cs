@@ -66,7 +66,7 @@ public class SendMailDialog : MonoBehaviour
 				Close();
 			}else{
 				// The typed recipient is taken only if no fixed target was given.
-				if(target == string.Empty)
+				if(toInput.transform.parent.gameObject.activeSelf)
 				{
 					target = toInput.text;
 				}
