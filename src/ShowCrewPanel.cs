@@ -87,9 +87,9 @@ public class ShowCrewPanel : MonoBehaviour {
 			}
 		}
 
-		// me is only set when the player's name matched a member; if none matched, reading its
-		// privilege here throws.
-		if (captainCount == 0 && me.privledge == CrewMember.privledges.QUARTERMASTER) {
+		// me is only set when the player's name matched a member; if none matched, its
+		// privilege is not read here.
+		if (captainCount == 0 && me != null && me.privledge == CrewMember.privledges.QUARTERMASTER) {
 			mutinyButton.gameObject.SetActive(true);
 		}
 		else if (captainCount == 0 && quarterCount == 0) {
