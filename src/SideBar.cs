@@ -16,6 +16,7 @@ public class SideBar : MonoBehaviour {
 
 	RectTransform myRect;
 	Vector2 initialAnchorPos = Vector2.zero;
+	bool initialRecorded = false;
 
 	public AudioClip slideSound;
 	public string slideSoundName;
@@ -32,9 +33,9 @@ public class SideBar : MonoBehaviour {
 
 		myRect = (RectTransform)transform;
 
-		// The resting position and starting size are recorded on the first show only. A resting
-		// position of exactly zero counts as unset.
-		if (initialAnchorPos == Vector2.zero) {
+		// The resting position and starting size are recorded on the first show only.
+		if (!initialRecorded) {
+			initialRecorded = true;
 			initialAnchorPos = myRect.anchoredPosition;
 			shrinkStartingSize = windowToShrink.sizeDelta;
 		}
