@@ -7,7 +7,7 @@ public class SliderValueTMP : MonoBehaviour
 	public TextMeshProUGUI sliderText;
 		
 	/// <summary>
-	/// Falls back to a text on this object, though UpdateLabel always looks up its own component.
+	/// Falls back to a text on this object when none is assigned.
 	/// </summary>
 	void Awake() {		
 		if (sliderText == null) {
@@ -16,7 +16,7 @@ public class SliderValueTMP : MonoBehaviour
 	}
 
 	public void UpdateLabel(float value) {		
-		TextMeshProUGUI text = GetComponent<TextMeshProUGUI>();
+		TextMeshProUGUI text = sliderText;
 		if (text != null) {
 			// Rounds to two decimals: 0.456 is shown as 0.46.
 			text.text = ((Mathf.RoundToInt(value * 100) / 100f)).ToString();
