@@ -329,6 +329,7 @@ public class Special : MonoBehaviour {
 			if(destSpot && destSpot.cards.Count > 0) {
                 if (destSpot.cards[0] == null)
                 {
+                    DestroyImmediate(newEffect.gameObject);
                     yield break;
                 }
 				if(newEffect.attachToCenterAnchor){
@@ -337,10 +338,10 @@ public class Special : MonoBehaviour {
 					newEffect.transform.SetParent(destSpot.cards[0].transform, false);
 				}
 			}else{
-				// With no card on the destination spot, the EffectGroup component is destroyed
+				// With no card on the destination spot, the effect object is destroyed
 				// immediately. The later checks on newEffect then skip the invert step and
 				// registration.
-				DestroyImmediate(newEffect);
+				DestroyImmediate(newEffect.gameObject);
 			}
 			break;
 		case EffectGroup.types.WORLD:
