@@ -120,6 +120,7 @@ public class Special_Champion : MonoBehaviour
             }
 
         }
+        buffedCards.Clear();
     }
 
     public void OnSpecialRemoved()
@@ -138,6 +139,7 @@ public class Special_Champion : MonoBehaviour
                 }
             }
         }
+        buffedCards.Clear();
     }
 
     /// <summary>

@@ -344,6 +344,16 @@ public class SpecialsTests
             Assert.Equal(attack.Select(x => x + 1), all.Select(x => x.cardData.attack));
             Assert.Equal(4, PlaySpots(0).Count);
             Assert.Same(opposite, CardSpots.instance.GetOpposingCard(intimidator));
+
+            // Champion leaving play and then losing its special takes its bonus back once
+            CardSpots.instance.ClearCards();
+            Card champion = Battle.Place(1, CardSpot.types.PLAY, "Grove Warden");
+            Card follower = Battle.Place(1, CardSpot.types.PLAY, "Reef Spearman");
+            Add<Special_Champion>(champion, "Champion", x => x.attackBonus = 1);
+            Assert.Equal(2 + 1, follower.cardData.attack);
+            champion.NotifySpecials("OnCardLeftPlay");
+            champion.RemoveSpecial("Champion");
+            Assert.Equal(2, follower.cardData.attack);
         }
     }
 
