@@ -28,7 +28,7 @@ public class Special_HealAll : MonoBehaviour {
             mySpecial.PlayTargetEffects(checkSpot, validTargets[i].currentCardSpot, i * 0.15f);
             // The third target (i = 2) starts its effect at 0.3s and its heal at 0.9s.
             validTargets[i].Heal(Random.Range(minHeal, maxHeal + 1), 0.6f + i * 0.15f, mySpecial, false);
-            validTargets[i].RemoveDebuffs();
+            if (removeDebuffs) validTargets[i].RemoveDebuffs();
         }
     }
 }

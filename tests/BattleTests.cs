@@ -758,11 +758,15 @@ public class BattleTests
             int defense = bulwark.cardData.defense;
             bulwark.cardData.specials.First(x => x.specialName == "Poisoned").Process(true);
             Assert.Equal(defense - 1, bulwark.cardData.defense);
-            Special healAll = Battle.Give<Special_HealAll>(bulwark, "Healing Rain").GetComponent<Special>();
+            Special_HealAll rain = Battle.Give<Special_HealAll>(bulwark, "Healing Rain");
+            Special healAll = rain.GetComponent<Special>();
             healAll.targetGroup = Special.targetGroups.FRIENDLY;
             Battle.Process(healAll);
-            Assert.False(bulwark.HasSpecial("Poisoned"));
+            Assert.True(bulwark.HasSpecial("Poisoned"));
             Assert.InRange(bulwark.cardData.defense - (defense - 1), 1, 2);
+            rain.removeDebuffs = true;
+            Battle.Process(healAll);
+            Assert.False(bulwark.HasSpecial("Poisoned"));
         }
     }
 }
