@@ -9,6 +9,7 @@ public class Special_Intimidated : MonoBehaviour {
     Special mySpecial;
     public int attackLoss = 2;
     bool effectApplied = false;
+    int appliedLoss = 0;
 
     void Awake()
     {
@@ -21,13 +22,15 @@ public class Special_Intimidated : MonoBehaviour {
         if (!effectApplied)
         {
             CardData myCardData = mySpecial.myCard.cardData;
-            // A clamp to zero can make the later restore raise attack above where it started, e.g.
-            // 1 becomes 0 and is restored to 2.
+            // The clamp to zero is recorded in appliedLoss, so the later restore returns only what
+            // was actually taken, e.g. 1 becomes 0 and is restored to 1.
+            int attackBefore = myCardData.attack;
             myCardData.attack -= attackLoss;
             if (myCardData.attack < 0)
             {
                 myCardData.attack = 0;
             }
+            appliedLoss = attackBefore - myCardData.attack;
             mySpecial.myCard.cardConfigurator.ConfigureStats();
             effectApplied = true;
         }
@@ -38,7 +41,7 @@ public class Special_Intimidated : MonoBehaviour {
         if (effectApplied)
         {
             CardData myCardData = mySpecial.myCard.cardData;
-            myCardData.attack += attackLoss;
+            myCardData.attack += appliedLoss;
             if (myCardData.attack < 0)
             {
                 myCardData.attack = 0;

@@ -305,6 +305,13 @@ public class SpecialsTests
             Battle.Process(intimidate);
             Assert.Equal(4, opposite.cardData.attack);
             Assert.False(opposite.HasSpecial("Intimidated"));
+            // Intimidated on a card of 1 attack takes 1 and gives back 1
+            opposite.cardData.attack = 1;
+            Copy(intimidated, opposite);
+            Assert.Equal(0, opposite.cardData.attack);
+            opposite.RemoveSpecial("Intimidated");
+            Assert.Equal(1, opposite.cardData.attack);
+            opposite.cardData.attack = 4;
 
             // Wolfpack counts the wolves beside it; Guard buffs its neighbours while it is in play
             Card wolf = Battle.Place(1, CardSpot.types.PLAY, "Web Skitter");
