@@ -36,7 +36,7 @@ public class Special_Vengeant_Strike : MonoBehaviour
         repeatCount = 2;
       }
     }
-    else if(myCard.cardData.defense < myCard.cardData.maxDefense / 2)
+    else if(myCard.cardData.defense <= myCard.cardData.maxDefense / 2)
     {
       repeatCount = 2;
     }
