@@ -64,6 +64,8 @@ public class Special_WindShield : MonoBehaviour
 
       if( !myPlayer.lastDamagedBy.ranged )
         return;
+      if( myPlayer.lastDamagedBy.magic )
+        return;//return if damage is melee or magic
 
       CardData attackCard = myPlayer.lastDamagedBy.GetComponentInParent<CardData>();
       if(attackCard && attackCard.HasSpecial("Pierce"))
