@@ -301,9 +301,9 @@ public class TalkMaker : MonoBehaviour
 	void UpdateTalk()
 	{
 		bool leftActorTalk = false;
-		// Checks talks even for win/loss modes, so a mission with win lines but no pre-mission
-		// lines closes here.
-		if (missionData.talks.Length == 0)
+		// Checks talks for pre-mission mode only; StartTalk already closes when win or loss
+		// lines are empty.
+		if (mode == Modes.PRE_MISSION && missionData.talks.Length == 0)
 		{
 			MyUtils.LogWarning("no actors in mission - aborting talk");
 			CloseTalk();

@@ -80,6 +80,16 @@ public class MissionTests
             TalkMaker.instance.ContinueButton();
             Engine.Run(1f);
             Assert.False(TalkMaker.instance.gameObject.activeSelf);
+            // win lines are shown though the mission has no briefing lines
+            MissionData won = TalkMaker.instance.missionData;
+            won.talks = new string[0];
+            won.winTalks = new[] { "You fought well." };
+            won.whoSaysWin = new[] { 0 };
+            TalkMaker.instance.gameObject.SetActive(true);
+            TalkMaker.instance.StartTalk(TalkMaker.Modes.MISSION_WON, MissionManager.instance.currentGroup);
+            Engine.Run(1f);
+            Assert.Equal("You fought well.", TalkMaker.instance.talkText.text);
+            TalkMaker.instance.SkipTalk();
 
             MissionSceneManager.instance.StartCoroutine("ShowMission", 0f);
             Engine.Run(1f);
