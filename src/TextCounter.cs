@@ -55,8 +55,8 @@ public class TextCounter : MonoBehaviour
 		}
 		curValue += increment;
 		int intValue = (int)curValue;
-		// Only a value past endValue stops the count, so it always clamps to endValue.
-		if (curValue > endValue)
+		// A value at or past endValue, in the direction of the count, stops it, so it always clamps to endValue.
+		if (increment >= 0 ? curValue >= endValue : curValue <= endValue)
 		{
 			curValue = endValue;
 			intValue = (int)curValue;
