@@ -444,6 +444,7 @@ public class TourneyManager : MonoBehaviour
         }
         else // still check for tourney end
         {
+            yield return new WaitForSeconds(0.25f);
             TimeSpan timeLeft = GetTimeLeft();
             if (timeLeft.TotalSeconds < 0)
             {
