@@ -55,7 +55,7 @@ public class TourneyStatsPanel : MonoBehaviour
             }
             else if(timeLeft.TotalSeconds > 3600)
             {
-                timeText.text = "<color=white>" + timeLeft.Hours + " hrs, " + timeLeft.Minutes + " mins";
+                timeText.text = "<color=white>" + (int)timeLeft.TotalHours + " hrs, " + timeLeft.Minutes + " mins";
             }
             else if(timeLeft.TotalSeconds > 60)
             {
