@@ -23,6 +23,17 @@ public class Typewriter : MonoBehaviour
 		{
 			Reset ();
 		}
+
+		/// <summary>
+		/// Puts back the full text if typing is unfinished, so the next enable starts from it.
+		/// </summary>
+		void OnDisable ()
+		{
+			if (inProgress)
+			{
+				ShowAll ();
+			}
+		}
 		
 
 		/// <summary>
