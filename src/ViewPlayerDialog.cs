@@ -112,6 +112,7 @@ public class ViewPlayerDialog : MonoBehaviour
 
         if(player.cards.Count > 0)
         {
+            duelButton.Enable();
             for(int i =0; i < player.cards.Count; i++)
             {
                 Card card = Factory.MakeCard(player.cards[i]);

@@ -193,11 +193,14 @@ public class CrewTests
             Crew c = Crews.Make(s, "Alpha Pack", 900);
             Crews.Make(s, "Beta Band", 500);
             Crews.Member(s, "bob", c);
-            Crews.Member(s, "carol", c);
+            Crews.Member(s, "carol", c).Defense["cards"] = new JsonArray();    // carol has no army to duel
             Crews.Join(s, c, 2);
             Crews.FullArmy();
             Crews.Enter();
             Func<string, CrewMemberItem> row = name => ShowCrewPanel.instance.itemList.items.Select(i => i.GetComponent<CrewMemberItem>()).Single(i => i.myMember.member_name == name);
+            row("carol").ViewMemberButton();
+            Engine.Run(2f);
+            ViewPlayerDialog.instance.Close();
             row("bob").ViewMemberButton();
             Engine.Run(2f);
             Assert.Equal("bob", ViewPlayerDialog.instance.nameText.text);
@@ -225,6 +228,7 @@ public class CrewTests
             Crews.Click("Tabs/Crew");
             row("bob").ViewMemberButton();
             Engine.Run(2f);
+            Assert.True(ViewPlayerDialog.instance.duelButton.GetComponent<UnityEngine.EventSystems.EventTrigger>().enabled);
             Crews.Click("ViewPlayer/Duel");
             Assert.True(SignIn.Until(() => SceneManager.GetActiveScene().name == "battle" && GamePlayer.instance));
             Assert.Equal(GamePlayer.gameModes.DIRECT, GamePlayer.instance.gameMode);
