@@ -109,8 +109,9 @@ public class ChallengeUI : MonoBehaviour {
 		rewardDialog.SetActive(true);
 		rewardDialog.transform.SetAsLastSibling();
 		rewardDialog.GetComponent<PanelHideShow>().Show();
-		// Uses currentLevel without the -1 that ChallengeChecker uses.
-		rewardDescription.text = challenge.missionPrefix + " " + challenge.rewardLevels[challenge.currentLevel] + " " + challenge.missionPostfix;
+		// currentLevel already counts the tier just reached, so that tier is currentLevel - 1, as in
+		// ChallengeChecker.
+		rewardDescription.text = challenge.missionPrefix + " " + challenge.rewardLevels[challenge.currentLevel - 1] + " " + challenge.missionPostfix;
 		rewardCounter.reward = challenge.reward;
 		if (challenge.rewardType == Challenge.rewardTypes.GEMS){
 			rewardCounter.rewardType = ChallengeComplete.rewardTypes.GEMS;
