@@ -64,9 +64,9 @@ public class TourneyEntryDialog : MonoBehaviour {
 			{
 				tourneyTimeText.text = "<color=red>tourney has ended.</color>";
 			}
-			else if(timeLeft.Hours > 0)
+			else if(timeLeft.TotalHours >= 1)
 			{
-				tourneyTimeText.text = "ends in <color=white>" + timeLeft.Hours + " hrs, " + timeLeft.Minutes + " mins</color>";
+				tourneyTimeText.text = "ends in <color=white>" + (int)timeLeft.TotalHours + " hrs, " + timeLeft.Minutes + " mins</color>";
 			}
 			else
 			{
