@@ -121,6 +121,7 @@ public class Special_Guard : MonoBehaviour {
 				buffedCards [i].cardConfigurator.ConfigureStats (null);
 			}
 		}
+		buffedCards.Clear();
 	}
 
 	public void OnSpecialRemoved() {
