@@ -1707,10 +1707,9 @@ public class GamePlayer : MonoBehaviour {
 
 			
 				
-			// Despite its name, this local holds the special's passive flag.
-			bool hadTargets = attackSteps[attackStepIndex].passive;
+			bool passive = attackSteps[attackStepIndex].passive;
 
-			if(hadTargets || !attackSteps[attackStepIndex].hadTargets) {
+			if(passive || !attackSteps[attackStepIndex].hadTargets) {
 				return true;
 			}
 
