@@ -350,25 +350,25 @@ public class CardCombiner : MonoBehaviour
         {
             // we will pick a new card based on rarity
 
-            int minRarity = 0;
-            // Despite its name, minRarity ends as the highest rarity present. All four rarities
-            // are equal by now anyway, so it is that rarity.
+            int maxRarity = 0;
+            // maxRarity ends as the highest rarity present. All four rarities are equal by now
+            // anyway, so it is that rarity.
             for (i = 0; i < numSpots; ++i)
             {
                 MyUtils.Log("rarity of this card = " + combinerSpots[i].cards[0].cardData.rarity);
-                if ((int)combinerSpots[i].cards[0].cardData.rarity > minRarity)
+                if ((int)combinerSpots[i].cards[0].cardData.rarity > maxRarity)
                 {
-                    minRarity = (int)combinerSpots[i].cards[0].cardData.rarity;
+                    maxRarity = (int)combinerSpots[i].cards[0].cardData.rarity;
                 }
             }
 
-            MyUtils.Log("gambling - min rarity = " + minRarity);
+            MyUtils.Log("gambling - min rarity = " + maxRarity);
 
             List<CardData> accepted = new List<CardData>();
 
             for (int c = 0; c < allCardData.Count; ++c)
             {
-                if ((int)(allCardData[c].rarity) == minRarity)
+                if ((int)(allCardData[c].rarity) == maxRarity)
                 {
                     bool isCardInSlots = false;
                     for (int p = 0; p < numSpots; ++p)
