@@ -67,8 +67,8 @@ public class ChestController : MonoBehaviour
 		whichChest.SetActive(true);
 
 		// Set gold and gem spawn delays
-		float goldDelay = (float)goldSpawnDelays[(int)chestType];
-		float gemDelay = (float)gemSpawnDelays[(int)chestType];
+		float goldDelay = goldSpawnDelays[(int)chestType];
+		float gemDelay = gemSpawnDelays[(int)chestType];
 
 		for (int i = 0; i < goldSpawners.Length; i++)
 		{

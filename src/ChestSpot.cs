@@ -179,7 +179,7 @@ public class ChestSpot : MonoBehaviour
             timerText.text = timeText;
             buttonText.text = "<color=green>Open Now!</color> (" + CalcOpenGemCost() + "<sprite=4>)";
 
-            float pctComplete = ((float)chest.openSeconds - (float)secondsRemaining) / chest.openSeconds;
+            float pctComplete = (chest.openSeconds - (float)secondsRemaining) / chest.openSeconds;
             unlockSlider.value = pctComplete;
 
             StartCoroutine(UpdateTime(1));
@@ -201,7 +201,7 @@ public class ChestSpot : MonoBehaviour
     /// </summary>
     public int CalcOpenGemCost()
     {
-        float pctRemaining = (float)secondsRemaining / (float)chest.openSeconds;
+        float pctRemaining = (float)secondsRemaining / chest.openSeconds;
         int fullCost = 0;
 
         switch (chest.chestType)

@@ -28,7 +28,7 @@ public class CloudManager : MonoBehaviour
 	void Start()
 	{
 		// Child clouds are found once at Start, so children added later are never moved.
-		int number = (int)transform.childCount;
+		int number = transform.childCount;
 		clouds = new GameObject[number];
 		windSpeeds = new float[number];
 		renderers = new SpriteRenderer[number];

@@ -501,7 +501,7 @@ public class ColiseumManager : MonoBehaviour
     private void CleanMissions()
     {
         // Mission objects live as children of this manager, so destroying them clears the old set.
-        MissionData[] ma = GetComponentsInChildren<MissionData>() as MissionData[];
+        MissionData[] ma = GetComponentsInChildren<MissionData>();
         foreach (MissionData m in ma)
         {
             Destroy(m.gameObject);

@@ -31,7 +31,7 @@ public class CrewBattleResults : MonoBehaviour
 
 			// The two result fields are read the opposite way round: an offence result of 1 means
 			// the crew won, and a defence result of 0 means the crew won.
-			if ((int)crew.prevOffResult == 1)
+			if (crew.prevOffResult == 1)
 			{
 				won = true;
 				resultText.text += "and was <color=green>victorious</color>!";
@@ -52,7 +52,7 @@ public class CrewBattleResults : MonoBehaviour
 			opponentName = crew.defCrew;
 			resultText.text = "<color=white>" + crew.crew_name + "</color> was attacked by\n<color=white>" + crew.prevDefCrew + "</color>\n";
 
-			if ((int)crew.prevDefResult == 0)
+			if (crew.prevDefResult == 0)
 			{
 				won = true;
 				resultText.text += "<color=white>" + crew.crew_name + "</color> was <color=green>victorious</color>!";

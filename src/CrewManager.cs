@@ -1203,9 +1203,9 @@ public class CrewManager : MonoBehaviour
 			
 			if ( errorMsg == "null" )
 			{
-				JSONObject results = ( JSONObject )json.GetField( "result" );
+				JSONObject results = json.GetField( "result" );
 				// Both result and ranking must be present for a success response to be handled.
-				JSONObject ranking = ( JSONObject )results.GetField( "ranking" );
+				JSONObject ranking = results.GetField( "ranking" );
 				// The server echoes the top flag. 1 selects the top list, and any other value
 				// selects the list around the named crew.
 				bool isTop = ( ( int )results.GetField("top").i == 1 );

@@ -85,7 +85,7 @@ public class ItemListManager : MonoBehaviour {
 				// Content grows by one row only once the next row would start below its current
 				// height.
 				if (-nextPosition.y > contentRect.rect.height) {
-					contentRectSize = (Vector2)contentRect.sizeDelta;
+					contentRectSize = contentRect.sizeDelta;
 					contentRectSize.y += rect.rect.height + itemSpacing;
 					contentRect.sizeDelta = contentRectSize;
 				}
@@ -102,7 +102,7 @@ public class ItemListManager : MonoBehaviour {
 				nextPosition.y = 0;
 				nextPosition.x += rect.rect.width + itemSpacing;
 				if (nextPosition.x > contentRect.rect.width) {
-					contentRectSize = (Vector2)contentRect.sizeDelta;
+					contentRectSize = contentRect.sizeDelta;
 					contentRectSize.x += rect.rect.width + itemSpacing;
 					contentRect.sizeDelta = contentRectSize;
 				}
@@ -118,7 +118,7 @@ public class ItemListManager : MonoBehaviour {
 				nextPosition.y -= rect.rect.height + itemSpacing;
 				// Grows one row early, leaving space for a full item below the next row start.
 				if (-nextPosition.y > contentRect.rect.height - rect.rect.height) {
-					contentRectSize = (Vector2)contentRect.sizeDelta;
+					contentRectSize = contentRect.sizeDelta;
 					contentRectSize.y += rect.rect.height + itemSpacing;
 					contentRect.sizeDelta = contentRectSize;
 				}
@@ -159,7 +159,7 @@ public class ItemListManager : MonoBehaviour {
 		nextPosition = Vector3.zero; //reset for items added after delete
 		Vector2 newPos = Vector2.zero;
 		currentStack = 0;
-		contentRectSize = (Vector2)contentRect.sizeDelta;
+		contentRectSize = contentRect.sizeDelta;
 		switch (viewType) {
 		case viewTypes.VERTICAL:
 			// Re-layout here is a single column that ignores stack; packed lists are neither moved

@@ -109,7 +109,7 @@ public class MetricsManager : MonoBehaviour {
 			WriteKong(stat, value);
 		}
 
-        switch ((StatType)stat)
+        switch (stat)
         {
             case StatType.GAINED_GOLD:
                 AndroidManager.instance.ReportLeaderboard("top_gold_earners", (int)Player.instance.totalGoldGained);
@@ -119,7 +119,7 @@ public class MetricsManager : MonoBehaviour {
                 break;
             case StatType.MOST_CROWNS:
                 // Arena score is the best rating minus 400, so a best rating of 1400 reports 1000.
-                AndroidManager.instance.ReportLeaderboard("top_arena_score", (int)Player.instance.eloBest - 400);
+                AndroidManager.instance.ReportLeaderboard("top_arena_score", Player.instance.eloBest - 400);
                 break;
             case StatType.GAINED_CARD:
                 AndroidManager.instance.ReportLeaderboard("top_collection_size", (int)Player.instance.cardsGained);
@@ -148,7 +148,7 @@ public class MetricsManager : MonoBehaviour {
 		WriteKong(StatType.GAINED_GOLD, (int)Player.instance.totalGoldGained);
 		WriteKong(StatType.GAINED_GEM, (int)Player.instance.totalGemsGained);
         WriteKong(StatType.GAINED_CARD, (int)Player.instance.cardsGained);
-        WriteKong(StatType.MOST_CROWNS, (int)Player.instance.eloBest - 400);
+        WriteKong(StatType.MOST_CROWNS, Player.instance.eloBest - 400);
 		WriteKong(StatType.SPENT_KREDS, (int)Player.instance.spentKreds);
 	
         

@@ -255,7 +255,7 @@ public class QuickbattleManager : MonoBehaviour
 
         for (int c = 0; c < opponents.Count; c++)
         {
-            opponents[c].goldReward = calcGold((int)opponents[c].eloScore, (int)Player.instance.eloScore);
+            opponents[c].goldReward = calcGold(opponents[c].eloScore, (int)Player.instance.eloScore);
             opponents[c].XPReward = xpReward;
         }
     }

@@ -41,7 +41,7 @@ public class Special_ClomAttack : MonoBehaviour
             int playerHealth = mySpecial.myPlayer.health;
             // Rounded down, with at least 1 damage: at 0.1 per health, 25 health gives 2 and 5
             // health gives 1.
-            int damageAmount = (int)((float)damagePerHealth * (float)playerHealth);
+            int damageAmount = (int)(damagePerHealth * (float)playerHealth);
             if (damageAmount < 1)
             {
                 damageAmount = 1;
