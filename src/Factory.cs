@@ -184,7 +184,7 @@ public class Factory : MonoBehaviour
 	public static Card MakeCard(string cardName, bool shiny = false)
 	{
 		// An unknown name throws, unlike GetCardData, which returns null.
-		CardData							cardData	= (CardData)instance.cardDictionary[cardName];
+		CardData							cardData	= instance.cardDictionary[cardName];
 
 		Card								card		= MakeCard(cardData, shiny);
 		
@@ -197,9 +197,7 @@ public class Factory : MonoBehaviour
 	{
 		if(instance.cardDictionary.ContainsKey(cardName))
 		{
-			CardData								cData	= (CardData)instance.cardDictionary[cardName];
-
-			return (CardData)instance.cardDictionary[cardName];
+			return instance.cardDictionary[cardName];
 		}
 		return null;
 	}
