@@ -39,16 +39,16 @@ public class AutoBattler : MonoBehaviour
 
 	public void SetupDecks()
 	{
-		int num;
-		int num2;
+		int index1;
+		int index2;
 		do
 		{
-			num = UnityEngine.Random.Range(0, this.missions.Count);
-			num2 = UnityEngine.Random.Range(0, this.missions.Count);
+			index1 = UnityEngine.Random.Range(0, this.missions.Count);
+			index2 = UnityEngine.Random.Range(0, this.missions.Count);
 		}
-		while (num == num2);
-		this.deck1 = this.missions[num];
-		this.deck2 = this.missions[num2];
+		while (index1 == index2);
+		this.deck1 = this.missions[index1];
+		this.deck2 = this.missions[index2];
 		this.deck1.BuildOpponentDeck(0);
 		Player.instance.m_selectedHero = this.deck2.opponentHero;
 		this.deck2.BuildPlayerDeck();
