@@ -70,53 +70,53 @@ public class AutoBattler : MonoBehaviour
 
 	private void EloCalc(bool p1Winner)
 	{
-		float num = Mathf.Pow(10f, (float)((int)Player.instance.eloScore) / 400f);
-		float num2 = Mathf.Pow(10f, (float)((int)Player.opponentInstance.eloScore) / 400f);
-		float num3 = num / (num + num2);
-		float num4 = num2 / (num + num2);
+		float playerTransformed = Mathf.Pow(10f, (float)((int)Player.instance.eloScore) / 400f);
+		float opponentTransformed = Mathf.Pow(10f, (float)((int)Player.opponentInstance.eloScore) / 400f);
+		float playerExpected = playerTransformed / (playerTransformed + opponentTransformed);
+		float opponentExpected = opponentTransformed / (playerTransformed + opponentTransformed);
 		MyUtils.Log(string.Concat(new object[]
 		{
 			"p1 transformed = ",
-			num,
+			playerTransformed,
 			" expected = ",
-			num3
+			playerExpected
 		}), false);
 		MyUtils.Log(string.Concat(new object[]
 		{
 			"p2 transformed = ",
-			num2,
+			opponentTransformed,
 			" expected = ",
-			num4
+			opponentExpected
 		}), false);
-		float num5;
-		float num6;
+		float playerScore;
+		float opponentScore;
 		if (!p1Winner)
 		{
-			num5 = 1f;
-			num6 = 0f;
+			playerScore = 1f;
+			opponentScore = 0f;
 		}
 		else
 		{
-			num5 = 0f;
-			num6 = 1f;
+			playerScore = 0f;
+			opponentScore = 1f;
 		}
-		float num7 = (int)Player.instance.eloScore + (float)this.kFactor * (num5 - num3);
-		float num8 = (int)Player.opponentInstance.eloScore + (float)this.kFactor * (num6 - num4);
-		if (num7 < 400f)
+		float playerNewElo = (int)Player.instance.eloScore + (float)this.kFactor * (playerScore - playerExpected);
+		float opponentNewElo = (int)Player.opponentInstance.eloScore + (float)this.kFactor * (opponentScore - opponentExpected);
+		if (playerNewElo < 400f)
 		{
-			num7 = 400f;
+			playerNewElo = 400f;
 		}
-		if (num8 < 400f)
+		if (opponentNewElo < 400f)
 		{
-			num8 = 400f;
+			opponentNewElo = 400f;
 		}
 		string path = "Decks/" + this.deck1.missionName;
 		GameObject gameObject = (GameObject)Resources.Load(path);
 		MissionData component = gameObject.GetComponent<MissionData>();
-		component.eloScore = (int)num8;
+		component.eloScore = (int)opponentNewElo;
 		path = "Decks/" + this.deck2.missionName;
 		gameObject = (GameObject)Resources.Load(path);
 		component = gameObject.GetComponent<MissionData>();
-		component.eloScore = (int)num7;
+		component.eloScore = (int)playerNewElo;
 	}
 }
