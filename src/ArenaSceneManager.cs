@@ -45,28 +45,28 @@ public class ArenaSceneManager : MonoBehaviour
 			MusicPlayer.instance.PlayTrack(0);
 		}
 		this.noOpponentsNotifier.SetActive(false);
-		int num = (int)Player.instance.eloScore;
-		int num2 = (int)Player.instance.bountyXP;
-		if (num < 400)
+		int elo = (int)Player.instance.eloScore;
+		int bountyXP = (int)Player.instance.bountyXP;
+		if (elo < 400)
 		{
-			num = 400;
+			elo = 400;
 			Player.instance.eloScore = 400;
 		}
-		int level = EloRewards.instance.GetLevel(num2);
-		int xp = EloRewards.instance.GetXP(level + 1);
-		int xp2 = EloRewards.instance.GetXP(level);
-		this.rankSlider.minValue = (float)xp2;
-		this.rankSlider.maxValue = (float)xp;
-		this.rankSlider.value = (float)num2;
+		int level = EloRewards.instance.GetLevel(bountyXP);
+		int nextLevelXP = EloRewards.instance.GetXP(level + 1);
+		int levelXP = EloRewards.instance.GetXP(level);
+		this.rankSlider.minValue = (float)levelXP;
+		this.rankSlider.maxValue = (float)nextLevelXP;
+		this.rankSlider.value = (float)bountyXP;
 		this.rankText.text = string.Concat(new object[]
 		{
 			"fame: ",
 			level,
 			"\n",
-			(num - 400).ToString(),
+			(elo - 400).ToString(),
 			" <sprite=9>"
 		});
-		this.LoadOpponents(num);
+		this.LoadOpponents(elo);
 		this.challengeChecker.SendRemoteFsmEvent("START");
 		this.refreshButton.gameObject.SetActive(true);
 		if (Player.instance.playerName != "Player" && PlayerPrefs.HasKey(Player.instance.playerName + "_SelectedBountyTab"))
@@ -104,11 +104,11 @@ public class ArenaSceneManager : MonoBehaviour
 		this.items.ClearItems();
 		if (QuickbattleManager.instance.seasonActive)
 		{
-			DateTime dateTime = SystemTime.Now;
-			TimeSpan t = dateTime.Subtract(QuickbattleManager.instance.timeWhenServerTimeFetched);
-			DateTime dateTime2 = QuickbattleManager.instance.serverTime.Add(t);
-			TimeSpan t2 = QuickbattleManager.instance.seasonEndsTime.Subtract(dateTime2);
-			float totalSeconds = (float)t2.TotalSeconds;
+			DateTime now = SystemTime.Now;
+			TimeSpan sinceFetched = now.Subtract(QuickbattleManager.instance.timeWhenServerTimeFetched);
+			DateTime serverNow = QuickbattleManager.instance.serverTime.Add(sinceFetched);
+			TimeSpan seasonLeft = QuickbattleManager.instance.seasonEndsTime.Subtract(serverNow);
+			float totalSeconds = (float)seasonLeft.TotalSeconds;
 			MyUtils.Log("secs left for season = " + totalSeconds, false);
 			this.seasonArenaLock.SetActive(totalSeconds <= 0f);
 		}
@@ -179,14 +179,13 @@ public class ArenaSceneManager : MonoBehaviour
 		this.leaderboardGroup.SetActive(false);
 		this.battlesGroup.SetActive(false);
 		this.tourneyGroup.SetActive(false);
-		int num = tabIndex;
-		if (num != 0)
+		if (tabIndex != 0)
 		{
-			if (num != 1)
+			if (tabIndex != 1)
 			{
-				if (num != 2)
+				if (tabIndex != 2)
 				{
-					if (num == 3)
+					if (tabIndex == 3)
 					{
 						this.battlesGroup.SetActive(true);
 						this.refreshButton.gameObject.SetActive(false);
@@ -301,20 +300,20 @@ public class ArenaSceneManager : MonoBehaviour
 		if (array.Length == 5)
 		{
 			string heroName = array[0];
-			int num = int.Parse(array[1]);
-			int num2 = int.Parse(array[2]);
-			int num3 = int.Parse(array[3]);
-			int num4 = int.Parse(array[4]);
+			int heroLevel = int.Parse(array[1]);
+			int elo = int.Parse(array[2]);
+			int cardCount = int.Parse(array[3]);
+			int bountyXP = int.Parse(array[4]);
 			this.modalBlock.gameObject.SetActive(true);
 			ModalBlock.instance.Show(false);
 			this.playerDetailsDialog.gameObject.SetActive(true);
 			this.playerDetailsDialog.transform.SetAsLastSibling();
 			this.playerDetailsDialog.playerName = player;
-			this.playerDetailsDialog.heroLevel = num;
+			this.playerDetailsDialog.heroLevel = heroLevel;
 			this.playerDetailsDialog.hero = HeroManager.instance.GetHero(heroName, false);
-			this.playerDetailsDialog.trophies = num2 - 400;
-			this.playerDetailsDialog.collection = num3;
-			this.playerDetailsDialog.battleRank = EloRewards.instance.GetLevel(num4);
+			this.playerDetailsDialog.trophies = elo - 400;
+			this.playerDetailsDialog.collection = cardCount;
+			this.playerDetailsDialog.battleRank = EloRewards.instance.GetLevel(bountyXP);
 			this.playerDetailsDialog.Show();
 		}
 		else
