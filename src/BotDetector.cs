@@ -68,9 +68,9 @@ public class BotDetector : MonoBehaviour
 		if (Time.time > this.nextBotCheckTime)
 		{
 			float time = Time.time;
-			float num = time / 3600f;
-			float num2 = (float)this.gameStarts / num;
-			if (num2 > (float)this.botCheckThreshold)
+			float hours = time / 3600f;
+			float startsPerHour = (float)this.gameStarts / hours;
+			if (startsPerHour > (float)this.botCheckThreshold)
 			{
 				this.nextBotCheckTime = Time.time + (float)UnityEngine.Random.Range((int)this.botCheckTimeMin, (int)this.botCheckTimeMax);
 				return true;
