@@ -458,6 +458,16 @@ public class Player : MonoBehaviour
         triggeredHelpShown = new List<int>();
     }
 
+    // Stops the running tick chain, if any, before starting one, so only one chain ticks.
+    void RestartEnergyTick(float delay)
+    {
+        if (energyTickRoutine != null)
+        {
+            StopCoroutine(energyTickRoutine);
+        }
+        energyTickRoutine = StartCoroutine(EnergyTick(delay));
+    }
+
     IEnumerator EnergyTick(float delay)
     {
         yield return new WaitForSeconds(delay);
@@ -720,11 +730,7 @@ public class Player : MonoBehaviour
         //find the left over time that the last energy bar has progressed
         //this is a hack to avoid floating point type mismatch issues
         float leftOverSeconds = (float)(diffDouble - (newEnergy * energyUpdateSeconds));
-        if (energyTickRoutine != null)
-        {
-            StopCoroutine(energyTickRoutine);
-        }
-        energyTickRoutine = StartCoroutine(EnergyTick(leftOverSeconds));
+        RestartEnergyTick(leftOverSeconds);
         MyUtils.Log("last energy tick time = " + energyTickDateTime + " seconds elapsed = " + diffDouble + " energy gain = " + newEnergy + " remainder secs = " + leftOverSeconds);
     }
 
@@ -765,11 +771,7 @@ public class Player : MonoBehaviour
         coliseumStartTime = new DateTime(1970, 1, 1);
 
         
-        if (energyTickRoutine != null)
-        {
-            StopCoroutine(energyTickRoutine);
-        }
-        energyTickRoutine = StartCoroutine(EnergyTick(energyUpdateSeconds));
+        RestartEnergyTick(energyUpdateSeconds);
         collection.NewPlayer();
         GlobalSetup.instance.weatherType = MissionWeather.weatherTypes.CLEAR;
         instance.lastDailyBonusTime = SystemTime.Now;
