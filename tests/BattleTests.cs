@@ -714,7 +714,7 @@ public class BattleTests
     }
 
     // Protections (MagicShield against magic, Resistance after two hits a turn, BlockHero on the general) and a debuff
-    // passed on by an attack (Venom's Poisoned hurts each turn until HealAll removes it).
+    // passed on by an attack (Venom's Poisoned hurts each turn until a HealAll set to remove debuffs removes it).
     [Fact]
     public void ProtectionsAndDebuffsInABattleStep()
     {
