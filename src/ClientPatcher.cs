@@ -4,8 +4,8 @@ public class ClientPatcher : MonoBehaviour
 {
 
     /// <summary>
-    /// Upgrades saved data from an older player version; the 0.87 and 1.29 checks run on their own,
-    /// then at most one later branch in the else-if chain runs.
+    /// Upgrades saved data from an older player version: every patch newer than the save runs, oldest
+    /// first, but the 2.30 patch stays chained to the 2.29 one and runs only when that one does not.
     /// </summary>
     public static void Patch(float playerVersion)
     {
@@ -32,8 +32,6 @@ public class ClientPatcher : MonoBehaviour
 
         MyUtils.Log("player version = [" + playerVersion +"]");
 
-        // This branch sits at the head of the chain, so any save below 1.29 skips every later
-        // patch in it.
         if (playerVersion < 1.29f)
         {
             MyUtils.Log("Executing 1.29 patch");
@@ -51,23 +49,23 @@ public class ClientPatcher : MonoBehaviour
             Player.instance.coliseumStartTime = late;
             Player.instance.storeTickDateTime = late;
         }
-        else if (playerVersion < 1.66)
+        if (playerVersion < 1.66)
         {
             MyUtils.Log("Executing 1.65 patch");
             HeroManager.instance.SetRefundable("Luther");
         }
-        else if (playerVersion < 1.67)
+        if (playerVersion < 1.67)
         {
             MyUtils.Log("Executing 1.65 patch");
             HeroManager.instance.SetRefundable("Luther");
             HeroManager.instance.SetRefundable("Zuu");
         }
-        else if (playerVersion < 1.71)
+        if (playerVersion < 1.71)
         {
             MyUtils.Log("Executing 1.71 patch");
             HeroManager.instance.SetRefundable("Zuu");
         }
-        else if (playerVersion < 1.82)
+        if (playerVersion < 1.82)
         {
             MyUtils.Log("Exdecuting 1.82 patch");
             int count = Player.instance.collection.CardCount("Ballistic Mek Legendary");
@@ -77,19 +75,19 @@ public class ClientPatcher : MonoBehaviour
                 Player.instance.collection.Remove("Ballistic Mek Legendary", count);
             }
         }
-        else if (playerVersion < 1.98)
+        if (playerVersion < 1.98)
         {
             MyUtils.Log("Executing 1.98 patch");
             Player.instance.cheatCatches = 0;
             Player.instance.botCatches = 0;
         }
-        else if (playerVersion < 2.00)
+        if (playerVersion < 2.00)
         {
             MyUtils.Log("Executing 1.98 patch");
             Player.instance.cheatCatches = 0;
             Player.instance.botCatches = 0;
         }
-        else if (playerVersion < 2.15)
+        if (playerVersion < 2.15)
         {
             MyUtils.Log("Executing 2.15 patch");
 
@@ -106,7 +104,7 @@ public class ClientPatcher : MonoBehaviour
                 }
             }
         }
-        else if (playerVersion < 2.29)
+        if (playerVersion < 2.29)
         {
             MyUtils.Log("Executing 2.29 patch");
             Player.instance.cheatCatches = 0;
@@ -119,7 +117,7 @@ public class ClientPatcher : MonoBehaviour
             MyUtils.Log("Executing 2.30 patch");
             Player.instance.gameStartTime = SystemTime.Now;
         }
-        else if (playerVersion < 2.47)
+        if (playerVersion < 2.47)
         {
             MyUtils.Log("Executing 2.47 patch");
             HeroManager.instance.SetRefundable("Hylock");

@@ -303,12 +303,15 @@ public class SignInTests
                 menu.QuitGame();
                 Assert.True(SignIn.Until(() => Engine.QuitRequested));
             }
+            // stored as by an old client (1.50): each later patch runs at the next start, 1.98's clears the bot catches
+            Arena.Edit(f.Data, d => { d["Accounts"]["alice"]["Save"]["version"] = "1.50"; d["Accounts"]["alice"]["Save"]["botCatches"] = 3; });
             using (new Session(prefsFile: f.Prefs, dataFile: f.Data))
             {
                 SignIn.Start();
                 LoginManager.instance.LoginButtonClicked();
                 Assert.True(SignIn.AtHome());
                 Player p = Player.instance;
+                Assert.Equal(0, (int)p.botCatches);
                 Assert.Equal(1234, p.gold);
                 Assert.Equal(77, p.gems);
                 Assert.Equal(19, p.collection.cardCount);
