@@ -57,17 +57,21 @@ public class ChallengeUI : MonoBehaviour {
 		cg.DOFade(1f, 0.5f);
 
 		Challenge whichChallenge = currentChallenges[challengeID];
+		// A finished challenge keeps showing its last target, as in QuestItem.
+		int level = whichChallenge.currentLevel;
+		if (level >= whichChallenge.rewardLevels.Length)
+			level = whichChallenge.rewardLevels.Length - 1;
 
 		missionTexts[challengeID].text = whichChallenge.missionPrefix + " "
-			+ whichChallenge.rewardLevels[whichChallenge.currentLevel] + " "
+			+ whichChallenge.rewardLevels[level] + " "
 			+ whichChallenge.missionPostfix
 			+ "\nReward: <color=#F4B81DFF>" + currentChallenges[challengeID].reward + " </color><sprite=0>";
 
-		progressSliders[challengeID].maxValue = whichChallenge.rewardLevels[whichChallenge.currentLevel];
+		progressSliders[challengeID].maxValue = whichChallenge.rewardLevels[level];
 		progressSliders[challengeID].value = whichChallenge.stepsCompleted;
 
 		TMPro.TextMeshProUGUI pText = progressSliders[challengeID].GetComponentInChildren<TMPro.TextMeshProUGUI>();
-		pText.text = "" + whichChallenge.stepsCompleted + "/" + whichChallenge.rewardLevels[whichChallenge.currentLevel];
+		pText.text = "" + whichChallenge.stepsCompleted + "/" + whichChallenge.rewardLevels[level];
 
 		//check completed
 		if (whichChallenge.challengeComplete){
@@ -115,13 +119,14 @@ public class ChallengeUI : MonoBehaviour {
 		rewardCounter.reward = challenge.reward;
 		if (challenge.rewardType == Challenge.rewardTypes.GEMS){
 			rewardCounter.rewardType = ChallengeComplete.rewardTypes.GEMS;
+			Player.instance.gems += challenge.reward;
+			Player.instance.totalGemsEarned += challenge.reward;
 		}
 		else{
 			rewardCounter.rewardType = ChallengeComplete.rewardTypes.GOLD;
+			Player.instance.gold += challenge.reward;
 		}
 		rewardCounter.StartAnim();
-		// Always adds to gold, even when the reward type is gems.
-		Player.instance.gold += challenge.reward;
 	}
 
 	public void RewardDialogClosed(){
