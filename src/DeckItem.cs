@@ -40,14 +40,13 @@ public class DeckItem : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// With no argument the stored cardData is drawn again; the detail view still gets the
-	/// argument, which may be null.
+	/// With no argument the stored cardData is drawn again, and the detail view gets it too.
 	/// </summary>
 	public void Configure (CardData cd = null) {
 		if (cd != null) {
 			cardData = cd;
 		}
-		cardDetail.cardData = cd;
+		cardDetail.cardData = cardData;
 
 		if (cardData == null) {
 			MyUtils.LogWarning ("card data for deck item " + this.name + " is null, returning");
