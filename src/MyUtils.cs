@@ -9,17 +9,18 @@ public class MyUtils : MonoBehaviour
     static TextMeshProUGUI fadeText;
 
     /// <summary>
-    /// With no MeshFilter under go, this returns zero-size bounds at the origin.
+    /// The bounds are in world space. With no MeshFilter under go, this returns zero-size bounds at
+    /// the origin.
     /// </summary>
     public static Bounds GetBounds(GameObject go)
     {
         MeshFilter[] meshFilters = go.GetComponentsInChildren<MeshFilter>();
         if (meshFilters.Length > 0)
         {
-            Bounds bounds = meshFilters[0].mesh.bounds;
+            Bounds bounds = meshFilters[0].GetComponent<Renderer>().bounds;
             for (int i = 1; i < meshFilters.Length; i++)
             {
-                bounds.Encapsulate(meshFilters[i].mesh.bounds);
+                bounds.Encapsulate(meshFilters[i].GetComponent<Renderer>().bounds);
             }
             return bounds;
         }

@@ -57,6 +57,23 @@ namespace UnityEngine
             get { return materialValue ?? (materialValue = new Material()); }
             set { materialValue = value; }
         }
+
+        // The world-space box around the mesh of the MeshFilter beside it: its eight corners through the transform.
+        public Bounds bounds
+        {
+            get
+            {
+                MeshFilter filter = GetComponent<MeshFilter>();
+                Bounds local = filter == null ? new Bounds() : filter.mesh.bounds;
+                Bounds world = new Bounds(transform.TransformPoint(local.center), Vector3.zero);
+                for (int i = 0; i < 8; i++)
+                {
+                    Vector3 corner = Vector3.Scale(local.size / 2f, new Vector3((i & 1) == 0 ? -1 : 1, (i & 2) == 0 ? -1 : 1, (i & 4) == 0 ? -1 : 1));
+                    world.Encapsulate(new Bounds(transform.TransformPoint(local.center + corner), Vector3.zero));
+                }
+                return world;
+            }
+        }
     }
 
     public class SpriteRenderer : Renderer
